@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public static class UtilityMethods
+{
+    public static Quaternion SmoothlyLook(Transform fromTransform, Vector3 toVector3)
+    {
+        // LookRotation needs a nonzero direction, so equal positions keep the current rotation.
+        if (fromTransform.position == toVector3)
+        {
+            return fromTransform.localRotation;
+        }
+
+        var newRotation = fromTransform.localRotation;
+        var target = Quaternion.LookRotation(toVector3 - fromTransform.position);
+        // Closes about 10 × deltaTime of the gap each frame: at 60 fps, roughly a sixth.
+        newRotation = Quaternion.Slerp(newRotation, target, Time.deltaTime * 10);
+
+        return newRotation;
+    }
+
+    // This can be used to make 3D UI elements
+    public static void MoveUiElementToWorldPosition(RectTransform rectTransform, Vector3 worldPosition)
+    {
+        // Create position Screen_Point in the proper x and y coordinates
+        Vector2 Screen_Point = Camera.main.WorldToScreenPoint(worldPosition);
+
+        rectTransform.position = Screen_Point;
+    }
+}
