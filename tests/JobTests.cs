@@ -1,0 +1,409 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>One short test a job of JOBS.md, played through the example's commands.</summary>
+public class JobTests
+{
+    [Fact]
+    public void NewGameStartsWithTheHeroAndThreeEnemies()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Assert.Equal("GAME", SceneManager.GetActiveScene().name);
+        Assert.Equal(3, GameManager.Instance.playerLevel);
+        Assert.Equal(new Vector3(0, 0, -28), Session.HeroAt);
+        Assert.Equal(new[] { 1, 1, 2 }, Session.Enemies.Select(e => e.enemyLevel).OrderBy(l => l));
+        Assert.Same(EnemyManager.Instance.highestLevelEnemy, Session.Enemies.Single(e => e.enemyLevel == 2).gameObject);
+        Assert.Contains("Spider 2", s.Screen);
+        Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+        s.Do("wait 4");
+        Assert.False(Session.Find("GameGoalPanel").activeSelf);
+    }
+
+    [Fact]
+    public void ArrowKeysSlideTheHeroToTheHouseAndTheEdge()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        s.Do("up");
+        Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
+        s.Do("up");
+        Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
+        Assert.Equal("MOVES: 1", Session.TextOf("MoveText"));
+        Session.ClearBoard();
+        s.Do("left", "wait 1");
+        Assert.Equal(new Vector3(-20, 0, -14), Session.HeroAt);
+        Assert.Equal("MOVES: 2", Session.TextOf("MoveText"));
+        Assert.NotEqual("TIME: 00:00", Session.TextOf("TimerText"));
+    }
+
+    [Fact]
+    public void SwipeLeansTheHeroAndMovesItPast120Pixels()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        s.Do("swipe 540 500 540 620");
+        Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+        Assert.True(Session.HeroAt.z > -28f);
+        s.Do("swipe 540 500 540 621");
+        Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
+        Assert.Equal("MOVES: 1", Session.TextOf("MoveText"));
+    }
+
+    [Fact]
+    public void ContactSlaysALowerEnemyAndAnEqualOneKillsBoth()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        Session.Place(2, 0, -14, strongest: true);
+        s.Do("up");
+        Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
+        Assert.DoesNotContain(Session.Enemies, e => e.transform.position == Session.HeroAt);
+        Assert.Equal(5, GameManager.Instance.playerLevel);
+        Assert.Equal(2, GameManager.Instance.score);
+        Assert.Equal(1, PlayerPrefs.GetInt("SpidersDefeated"));
+        Assert.Contains(Session.Enemies, e => e.enemyLevel == 4);
+        Assert.Contains("effect DeathEffect(Clone)", s.Screen);
+        Assert.Contains("effect LevelUpEffect(Clone)", s.Screen);
+
+        Session.ClearBoard();
+        Enemy twin = Session.Place(5, -20, -14);
+        s.Do("left", "wait 1");
+        Assert.False(Player.Instance.gameObject.activeSelf);
+        Assert.False(twin.gameObject.activeSelf);
+        Assert.Equal("THEY GOT YOU :(", Session.TextOf("LabelText"));
+    }
+
+    [Fact]
+    public void EnemiesShiftStrikeAndOneEnters()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        Enemy walker = Session.Place(1, -20, 28);
+        Enemy striker = Session.Place(1, 20, -14);
+        s.Do("right");
+        Assert.Equal(new Vector3(20, 0, -28), Session.HeroAt);
+        Assert.Equal(new Vector3(-10, 0, 28), walker.transform.position);
+        Assert.Equal(new Vector3(20, 0, -14), striker.transform.position);
+        Assert.Equal(2, GameManager.Instance.playerLevel);
+        Assert.Contains("effect LevelDownEffect(Clone)", s.Screen);
+        Enemy entered = Session.Enemies.Single(e => e != walker && e != striker);
+        Assert.Equal(-20f, entered.transform.position.x);
+    }
+
+    [Fact]
+    public void SlayingTheDragonWinsAndSavesTheBests()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        s.Do("right");
+        Session.ClearBoard();
+        Session.Place(4096, 20, -14, strongest: true);
+        Enemy[] bystanders = { Session.Place(1, -20, 28), Session.Place(1, -20, 0), Session.Place(2, 0, 28) };
+        GameManager.Instance.playerLevel = 5000;
+        UIManager.Instance.timer = 59.5f;
+        s.Do("up");
+        Assert.DoesNotContain(bystanders, e => e.gameObject.activeSelf);
+        Assert.Equal(4096 + 10000 / 1 + 2000 / 60, GameManager.Instance.score);
+        Assert.Equal("YOU SLAYED THE DRAGON :D", Session.TextOf("LabelText"));
+        Assert.Equal("00:59", Session.TextOf("TimeValueText"));
+        Assert.Equal(GameManager.Instance.score, PlayerPrefs.GetInt("HighScore"));
+        Assert.Equal(2, PlayerPrefs.GetInt("FewestMoves"));
+        Assert.Equal(59, PlayerPrefs.GetInt("BestTimeSeconds"));
+        Assert.Equal(1, PlayerPrefs.GetInt("TotalPlays"));
+        Assert.Equal(1, PlayerPrefs.GetInt("TotalDragonsSlain"));
+        Assert.Equal(Color.yellow, Session.Find("BestScoreText").GetComponent<Text>().color);
+        Assert.True(Session.Find("NewBestScoreStar").activeSelf);
+        Assert.False(UIManager.Instance.achievementAlert.GetBool("isHidden"));
+        Assert.Equal("1ST DRAGON DEFEATED", Session.TextOf("AchievementAlertText"));
+        s.Do("wait 3");
+        Assert.Equal("SLAY DRAGON IN 40 MOVES OR LESS", Session.TextOf("AchievementAlertText"));
+    }
+
+    [Fact]
+    public void LosingBurnsTheHouseAndSavesThePlay()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        Session.Place(8, 0, -14);
+        string up = s.Do("up");
+        Assert.Contains("effect HouseFire", up);
+        Assert.Contains("sound Fire", up);
+        s.Do("wait 1");
+        Assert.True(Player.Instance.gameOver == false && !Player.Instance.gameObject.activeSelf);
+        Assert.Equal("THEY GOT YOU :(", Session.TextOf("LabelText"));
+        Assert.Equal("-", Session.TextOf("TimeValueText"));
+        Assert.Equal("-", Session.TextOf("MovesValueText"));
+        Assert.Equal(1, PlayerPrefs.GetInt("TotalPlays"));
+        Assert.True(PlayerPrefs.HasKey("HighScore"));
+    }
+
+    [Fact]
+    public void PauseStopsTheGameAndRetryStartsOver()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        s.Do("up", "pause");
+        string time = Session.TextOf("TimerText");
+        s.Do("down", "wait 2");
+        Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
+        Assert.Equal(time, Session.TextOf("TimerText"));
+        s.Do("resume", "down");
+        Assert.Equal(new Vector3(0, 0, -28), Session.HeroAt);
+        s.Do("pause", "retry");
+        Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+        Assert.Equal(3, Session.Enemies.Count);
+        Assert.Equal(1, PlayerPrefs.GetInt("TotalPlays"));
+    }
+
+    [Fact]
+    public void SaveAndMenuThenPlayResumesTheBoard()
+    {
+        Session s = new Session();
+        s.Do("play", "up");
+        string board = s.Screen.Split("MoveText")[0].Split("==\n")[1];
+        s.Do("pause", "save-and-menu");
+        Assert.Equal("MENU", SceneManager.GetActiveScene().name);
+        Assert.True(File.Exists(Session.SavePath));
+        s.Do("play");
+        Assert.Equal(board, s.Screen.Split("MoveText")[0].Split("==\n")[1]);
+        Assert.Equal("MOVES: 1", Session.TextOf("MoveText"));
+        Assert.False(File.Exists(Session.SavePath));
+
+        s.Do("background");
+        Assert.True(File.Exists(Session.SavePath));
+        s.Do("pause", "retry");
+        Assert.False(File.Exists(Session.SavePath));
+        s.Do("quit");
+        Assert.True(File.Exists(Session.SavePath));
+    }
+
+    [Fact]
+    public void AfterGameOverAgainPlaysAnewAndMenuGoesBack()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        Session.Place(8, 0, -14);
+        s.Do("up", "wait 1", "again");
+        Assert.Equal("GAME", SceneManager.GetActiveScene().name);
+        Assert.True(Player.Instance.gameObject.activeSelf);
+        Assert.Equal(3, GameManager.Instance.playerLevel);
+        Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+        Session.ClearBoard();
+        Session.Place(8, 0, -14);
+        s.Do("up", "wait 1", "menu");
+        Assert.Equal("MENU", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TutorialOpensItsWindowsInOrder()
+    {
+        Session s = new Session(tutorialDone: false);
+        s.Do("play");
+        Assert.StartsWith("WELCOME", Session.TextOf("TutorialText"));
+        Assert.Empty(Session.Enemies);
+        s.Do("next", "up", "down", "up");
+        Assert.Empty(Session.Enemies);
+        s.Do("down");
+        Assert.StartsWith("EACH TIME YOU MOVE", Session.TextOf("TutorialText"));
+        Assert.Single(Session.Enemies);
+        s.Do("next");
+        Assert.StartsWith("YOU CAN SLAY", Session.TextOf("TutorialText"));
+        s.Do("next");
+        Session.ClearBoard();
+        Session.Place(2, 0, -14, strongest: true);
+        s.Do("up");
+        Assert.StartsWith("WHEN YOU SLAY THE STRONGEST", Session.TextOf("TutorialText"));
+        s.Do("next");
+        Session.ClearBoard();
+        Session.Place(4, -20, -14, strongest: true);
+        s.Do("left");
+        Assert.StartsWith("MONSTERS MOVE AFTER YOU", Session.TextOf("TutorialText"));
+        s.Do("next");
+        Assert.StartsWith("YOU HAVE COMPLETED", Session.TextOf("TutorialText"));
+        Assert.Equal("true", PlayerPrefs.GetString("TutorialComplete"));
+    }
+
+    [Fact]
+    public void MenuShowsTheStatisticsAndResetClearsThem()
+    {
+        Session s = new Session(true, 1080, 1920, ("HighScore", 1234), ("FewestMoves", 55), ("TotalPlays", 9), ("TotalDragonsSlain", 2), ("BestTimeMinutes", 2), ("BestTimeSeconds", 5));
+        Assert.Equal("HIGH SCORE: 1234", Session.TextOf("HighScoreText"));
+        Assert.Equal("FEWEST MOVES: 55", Session.TextOf("FewestMovesText"));
+        Assert.Equal("TOTAL PLAYS: 9", Session.TextOf("TotalPlaysText"));
+        Assert.Equal("DRAGONS\n SLAIN\n2", Session.TextOf("DragonsSlainText"));
+        Assert.Equal("BEST TIME: 02:05", Session.TextOf("BestTimeText"));
+        s.Do("settings", "reset");
+        Assert.Equal("HIGH SCORE: 0", Session.TextOf("HighScoreText"));
+        Assert.Equal("BEST TIME: 00:00", Session.TextOf("BestTimeText"));
+        Assert.False(PlayerPrefs.HasKey("HighScore") || PlayerPrefs.HasKey("TotalPlays"));
+    }
+
+    [Fact]
+    public void PanelsOpenAndCloseAndEarnedTrophiesAreYellow()
+    {
+        Session s = new Session(true, 1080, 1920, ("WonIn40Moves", "true"));
+        Assert.Contains("SettingsPanel isHidden=True", s.Do("settings", "close-settings"));
+        Assert.Contains("SettingsPanel isHidden=False", s.Do("settings"));
+        Assert.Contains("AchievementsPanel isHidden=False", s.Do("achievements"));
+        Assert.Contains("WonIn40Moves: \"WonIn40Moves\" at (540,900) yellow", s.Screen);
+        Assert.Contains("image WonIn40MovesTrophy: yellow", s.Screen);
+        Assert.Contains("image WonIn60MovesTrophy: white", s.Screen);
+        Assert.Contains("AchievementsPanel isHidden=True", s.Do("close-achievements"));
+    }
+
+    [Fact]
+    public void MusicAndSoundTogglesAreSavedAndObeyed()
+    {
+        Session s = new Session();
+        AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        s.Do("music");
+        Assert.Equal("MUSIC\nOFF", Session.TextOf("MusicToggleText"));
+        Assert.Equal("false", PlayerPrefs.GetString("CanMusicPlay"));
+        Assert.False(music.isPlaying);
+        s.Do("music");
+        Assert.Equal("MUSIC\nON", Session.TextOf("MusicToggleText"));
+        Assert.True(music.isPlaying);
+        s.Do("sfx");
+        Assert.Equal("SFX\nOFF", Session.TextOf("SFXToggleText"));
+        Assert.Equal("false", PlayerPrefs.GetString("CanSFXPlay"));
+        s.Do("play", "up");
+        Assert.DoesNotContain("sound", s.Screen);
+    }
+
+    [Fact]
+    public void AchievementsCountKillsAndAwardOnce()
+    {
+        Session s = new Session(true, 1080, 1920, ("SlimesDefeated", 99));
+        s.Do("play");
+        Session.ClearBoard();
+        Session.Place(1, 0, -14);
+        s.Do("up");
+        Assert.Equal(100, PlayerPrefs.GetInt("SlimesDefeated"));
+        Session.ClearBoard();
+        Session.Place(8, -20, -14);
+        s.Do("left", "wait 0.5");
+        Assert.Equal("DEFEAT 100 SLIMES", Session.TextOf("AchievementAlertText"));
+        Assert.Equal("true", PlayerPrefs.GetString("SlimesDefeatedAchievement"));
+        Assert.Equal("earned", AchievementManager.Instance.CheckAchievement("SlimesDefeated"));
+    }
+
+    [Fact]
+    public void AnAdShowsOnceMoreThanTwoPlaysAreCounted()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Assert.DoesNotContain("[ad]", s.Printed("pause", "retry", "pause", "retry"));
+        Assert.Equal(2, PlayerPrefs.GetInt("PlayCountForAds"));
+        Assert.Contains("[ad] placeholder", s.Printed("pause", "retry"));
+        Assert.Equal(0, PlayerPrefs.GetInt("PlayCountForAds"));
+    }
+
+    [Fact]
+    public void RemoveAdsIsDeclinedUnpaidAndRestoreReportsThePlatform()
+    {
+        Session s = new Session();
+        Assert.Contains("PaymentDeclined", s.Printed("remove-ads"));
+        Assert.False(PlayerSettings.Instance.GetRemoveAds());
+        Assert.Contains("Not supported on this platform", s.Printed("restore"));
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Assert.Contains("RestorePurchases continuing: True", s.Printed("restore"));
+
+        UnityEngine.Purchasing.UnityPurchasing.ApprovePurchase(Purchaser.kProductIDNonConsumable);
+        Assert.True(PlayerSettings.Instance.GetRemoveAds());
+        PlayerPrefs.SetInt("PlayCountForAds", 5);
+        Assert.DoesNotContain("[ad]", s.Printed("play"));
+    }
+
+    [Fact]
+    public void TallPhoneGetsTheLargeLayout()
+    {
+        Session s = new Session(true, 1125, 2436);
+        s.Do("play");
+        Assert.Equal(53f, Camera.main.orthographicSize);
+        Assert.Equal(new Vector2(750, 1500), Session.Find("Canvas").GetComponent<CanvasScaler>().referenceResolution);
+        Assert.Equal(1840f - 42f, Session.Find("TopWindow").transform.localPosition.y);
+    }
+
+    [Fact]
+    public void LevelLabelsFollowTheirOwnersAndPulse()
+    {
+        Session s = new Session();
+        s.Do("play");
+        Session.ClearBoard();
+        Enemy slime = Session.Place(1, 0, -14);
+        s.Do("wait 0.1");
+        GameObject label = EngineHost.Objects.Single(go => go.activeInHierarchy && go.GetComponent<EnemyLevelText>()?.enemy == slime);
+        Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -19)), (Vector2)label.transform.position);
+        Assert.Equal("1", label.GetComponentInChildren<Text>().text);
+        s.Do("up");
+        Text heroLabel = Player.Instance.playerLevelText.GetComponentInChildren<Text>();
+        Assert.Equal("4", heroLabel.text);
+        Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -19)), (Vector2)heroLabel.transform.position);
+        Assert.Equal(14, heroLabel.fontSize);
+        Player.Instance.UpAndDownLevelParticles("down");
+        EngineHost.Frames(3);
+        Assert.True(heroLabel.fontSize > 14);
+        Assert.Contains("effect LevelDownEffect(Clone)", s.Do("wait 0.2"));
+        Assert.Equal(14, heroLabel.fontSize);
+
+        GameObject follower = Session.Find("LevelUpAndDownText");
+        Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -9)), (Vector2)follower.transform.position);
+        Object.Destroy(Player.Instance.gameObject);
+        EngineHost.Frames(2);
+        Assert.False(follower);
+    }
+
+    [Fact]
+    public void EffectsScaleRotateHideSoundAndDestroyThemselves()
+    {
+        Session s = new Session();
+        s.Do("play");
+        GameObject death = Object.Instantiate(Player.Instance.deathEffect.gameObject);
+        GameObject levelUp = Object.Instantiate(Player.Instance.levelUpEffect.gameObject);
+        GameObject star = Session.Find("NewBestScoreStar");
+        star.SetActive(true);
+        UIManager.Instance.GameOverPanel.SetActive(true);
+        GameObject explosion = Object.Instantiate(EnemyManager.Instance.gameOverDeathEffect.gameObject);
+        Assert.Contains("sound Explosion", s.Do("wait 2"));
+        Assert.True(death);
+        Assert.True(levelUp.transform.localScale.x > 2.5f);
+        Assert.True(Quaternion.Angle(Quaternion.identity, star.transform.localRotation) > 45f);
+        s.Do("wait 1");
+        Assert.False(death);
+        Assert.True(explosion);
+
+        PlayerSettings.Instance.SetCanSFXPlay(false);
+        Object.Instantiate(EnemyManager.Instance.gameOverDeathEffect.gameObject);
+        HouseFire.Instance.StartTheHouseFire();
+        string screen = s.Do("wait 0.1");
+        Assert.Contains("effect HouseFire", screen);
+        Assert.DoesNotContain("sound", screen);
+    }
+
+    [Fact]
+    public void SmoothlyLookTurnsAStepTowardThePoint()
+    {
+        new Session();
+        Transform looker = new GameObject("Looker").transform;
+        Quaternion turned = UtilityMethods.SmoothlyLook(looker, new Vector3(10, 0, 0));
+        Quaternion target = Quaternion.LookRotation(Vector3.right);
+        float before = Quaternion.Angle(Quaternion.identity, target);
+        Assert.InRange(Quaternion.Angle(turned, target), before * 0.7f, before * 0.95f);
+        looker.localRotation = turned;
+        Assert.Equal(turned, UtilityMethods.SmoothlyLook(looker, looker.position));
+    }
+}

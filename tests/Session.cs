@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A player at the example's prompt: a fresh data folder, the game's statics as at start, and the
+/// example's host reading typed commands.
+/// </summary>
+public sealed class Session
+{
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "slayer-test-" + Guid.NewGuid().ToString("N"));
+    public readonly GameHost Host;
+    public string Screen;
+
+    public Session(bool tutorialDone = true, int width = 1080, int height = 1920, params (string key, object value)[] prefs)
+    {
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+            {
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            }
+            type.TypeInitializer?.Invoke(null, null);
+        }
+        EngineHost.Reset();
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        Application.persistentDataPath = Data;
+        if (tutorialDone) PlayerPrefs.SetString("TutorialComplete", "true");
+        foreach (var (key, value) in prefs)
+        {
+            if (value is int i) PlayerPrefs.SetInt(key, i);
+            else PlayerPrefs.SetString(key, (string)value);
+        }
+        PlayerPrefs.Save();
+        Host = new GameHost(Data, width, height);
+        UnityEngine.Random.InitState(7);
+    }
+
+    public string Do(params string[] commands)
+    {
+        foreach (string command in commands) Screen = Host.Run(command);
+        return Screen;
+    }
+
+    public static string SavePath => Application.persistentDataPath + "/gamesave.save";
+
+    public static GameObject Find(string name) => EngineHost.Objects.FirstOrDefault(go => go.name == name);
+
+    public static string TextOf(string name) => Find(name).GetComponent<Text>().text;
+
+    public static List<Enemy> Enemies => EngineHost.Objects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Enemy>()).Where(e => e != null).ToList();
+
+    public static Vector3 HeroAt => Player.Instance.transform.position;
+
+    /// <summary>Takes every enemy off the board, through the pool's own deactivation.</summary>
+    public static void ClearBoard()
+    {
+        foreach (Enemy enemy in Enemies) enemy.gameObject.SetActive(false);
+        Grid.Instance.UpdateGrid();
+    }
+
+    /// <summary>Puts a pooled enemy of that level on a cell, as a spawn would; the strongest when asked.</summary>
+    public static Enemy Place(int level, float x, float z, bool strongest = false)
+    {
+        GameObject go = ObjectPooler.SharedInstance.GetPooledObject();
+        go.GetComponent<Enemy>().enemyLevel = level;
+        go.transform.position = new Vector3(x, 0, z);
+        go.SetActive(true);
+        if (strongest) EnemyManager.Instance.highestLevelEnemy = go;
+        Grid.Instance.UpdateGrid();
+        return go.GetComponent<Enemy>();
+    }
+
+    /// <summary>What Debug.Log and the stand-ins print while the commands run.</summary>
+    public string Printed(params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            Do(commands);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
+    }
+}
