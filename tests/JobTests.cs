@@ -176,6 +176,8 @@ public class JobTests
         s.Do("pause", "save-and-menu");
         Assert.Equal("MENU", SceneManager.GetActiveScene().name);
         Assert.True(File.Exists(Session.SavePath));
+        s.Do("quit");
+        s = new Session(data: s.Data);
         s.Do("play");
         Assert.Equal(board, s.Screen.Split("MoveText")[0].Split("==\n")[1]);
         Assert.Equal("MOVES: 1", Session.TextOf("MoveText"));
@@ -239,7 +241,7 @@ public class JobTests
     [Fact]
     public void MenuShowsTheStatisticsAndResetClearsThem()
     {
-        Session s = new Session(true, 1080, 1920, ("HighScore", 1234), ("FewestMoves", 55), ("TotalPlays", 9), ("TotalDragonsSlain", 2), ("BestTimeMinutes", 2), ("BestTimeSeconds", 5));
+        Session s = new Session(true, 1080, 1920, null, ("HighScore", 1234), ("FewestMoves", 55), ("TotalPlays", 9), ("TotalDragonsSlain", 2), ("BestTimeMinutes", 2), ("BestTimeSeconds", 5));
         Assert.Equal("HIGH SCORE: 1234", Session.TextOf("HighScoreText"));
         Assert.Equal("FEWEST MOVES: 55", Session.TextOf("FewestMovesText"));
         Assert.Equal("TOTAL PLAYS: 9", Session.TextOf("TotalPlaysText"));
@@ -254,7 +256,7 @@ public class JobTests
     [Fact]
     public void PanelsOpenAndCloseAndEarnedTrophiesAreYellow()
     {
-        Session s = new Session(true, 1080, 1920, ("WonIn40Moves", "true"));
+        Session s = new Session(true, 1080, 1920, null, ("WonIn40Moves", "true"));
         Assert.Contains("SettingsPanel isHidden=True", s.Do("settings", "close-settings"));
         Assert.Contains("SettingsPanel isHidden=False", s.Do("settings"));
         Assert.Contains("AchievementsPanel isHidden=False", s.Do("achievements"));
@@ -287,7 +289,7 @@ public class JobTests
     [Fact]
     public void AchievementsCountKillsAndAwardOnce()
     {
-        Session s = new Session(true, 1080, 1920, ("SlimesDefeated", 99));
+        Session s = new Session(true, 1080, 1920, null, ("SlimesDefeated", 99));
         s.Do("play");
         Session.ClearBoard();
         Session.Place(1, 0, -14);

@@ -15,12 +15,13 @@ using Xunit;
 /// </summary>
 public sealed class Session
 {
-    public readonly string Data = Path.Combine(Path.GetTempPath(), "slayer-test-" + Guid.NewGuid().ToString("N"));
+    public readonly string Data;
     public readonly GameHost Host;
     public string Screen;
 
-    public Session(bool tutorialDone = true, int width = 1080, int height = 1920, params (string key, object value)[] prefs)
+    public Session(bool tutorialDone = true, int width = 1080, int height = 1920, string data = null, params (string key, object value)[] prefs)
     {
+        Data = data ?? Path.Combine(Path.GetTempPath(), "slayer-test-" + Guid.NewGuid().ToString("N"));
         foreach (Type type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
