@@ -119,9 +119,10 @@ public class GameHost
                 screen.Append('\n');
             }
         }
+        // What lies on a panel that its Animator hides is not on screen.
+        objects.RemoveAll(go => go.transform.parent != null && go.transform.parent.gameObject.GetComponentInParent<Animator>() is Animator panel && panel.GetBool("isHidden"));
         foreach (GameObject go in objects)
         {
-            if (go.transform.parent != null && go.transform.parent.gameObject.GetComponentInParent<Animator>() is Animator panel && panel.GetBool("isHidden")) continue;
             Text text = go.GetComponent<Text>();
             if (text != null)
             {
@@ -132,6 +133,7 @@ public class GameHost
             if (go.GetComponent<Image>() is Image image) screen.Append($"image {go.name}: {image.color}\n");
             if (go.GetComponent<Animator>() is Animator animator) screen.Append($"{go.name} isHidden={animator.GetBool("isHidden")}\n");
         }
+        screen.Append("buttons: " + string.Join(", ", objects.Where(go => go.GetComponent<Button>() is Button b && b.interactable).Select(go => go.name)) + "\n");
         if (EngineHost.Played.Count > 0) screen.Append("played: " + string.Join(", ", EngineHost.Played) + "\n");
         EngineHost.Played.Clear();
         return screen.ToString();
