@@ -8,6 +8,8 @@ using Xunit;
 /// <summary>One short test a job of JOBS.md, played through the example's commands.</summary>
 public class JobTests
 {
+    static float Angle(Quaternion a, Quaternion b) => (float)(System.Math.Acos(System.Math.Min(1, System.Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w))) * 360 / System.Math.PI);
+
     [Fact]
     public void NewGameStartsWithTheHeroAndThreeEnemies()
     {
@@ -383,7 +385,7 @@ public class JobTests
         Assert.Contains("sound Explosion", s.Do("wait 2"));
         Assert.True(death);
         Assert.True(levelUp.transform.localScale.x > 2.5f);
-        Assert.True(Quaternion.Angle(Quaternion.identity, star.transform.localRotation) > 45f);
+        Assert.True(Angle(Quaternion.identity, star.transform.localRotation) > 45f);
         s.Do("wait 1");
         Assert.False(death);
         Assert.True(explosion);
@@ -403,8 +405,8 @@ public class JobTests
         Transform looker = new GameObject("Looker").transform;
         Quaternion turned = UtilityMethods.SmoothlyLook(looker, new Vector3(10, 0, 0));
         Quaternion target = Quaternion.LookRotation(Vector3.right);
-        float before = Quaternion.Angle(Quaternion.identity, target);
-        Assert.InRange(Quaternion.Angle(turned, target), before * 0.7f, before * 0.95f);
+        float before = Angle(Quaternion.identity, target);
+        Assert.InRange(Angle(turned, target), before * 0.7f, before * 0.95f);
         looker.localRotation = turned;
         Assert.Equal(turned, UtilityMethods.SmoothlyLook(looker, looker.position));
     }
