@@ -150,26 +150,16 @@ public class RuleTests
         Assert.Equal(2, PlayerPrefs.GetInt("SkeletonsDefeated"));
         Assert.False(PlayerPrefs.HasKey(""));
 
-        PlayerPrefs.SetInt("SkeletonsDefeated", 99);
-        Assert.Equal("notEarned", achievements.CheckAchievement("SkeletonsDefeated"));
-        achievements.SaveMonstersDefeated(8);
-        Assert.Equal("awarded", achievements.CheckAchievement("SkeletonsDefeated"));
-        Assert.Equal("DEFEAT 100 SKELETONS", achievements.GetTempAchievementName());
-        Assert.Equal("earned", achievements.CheckAchievement("SkeletonsDefeated"));
-
-        PlayerPrefs.SetInt("TotalDragonsSlain", 1);
-        Assert.Equal("awarded", achievements.CheckAchievement("TotalDragonsSlain"));
-        PlayerPrefs.SetInt("TotalDragonsSlain", 100);
-        Assert.Equal("awarded", achievements.CheckAchievement("TotalDragonsSlain"));
-        Assert.Equal("DEFEAT 100 DRAGONS", achievements.GetTempAchievementName());
-
-        PlayerPrefs.SetInt("TotalPlays", 99);
-        Assert.Equal("notEarned", achievements.CheckAchievement("TotalPlays"));
-        PlayerPrefs.SetInt("TotalPlays", 100);
-        Assert.Equal("awarded", achievements.CheckAchievement("TotalPlays"));
-        PlayerPrefs.SetInt("TotalPlays", 1000);
-        Assert.Equal("awarded", achievements.CheckAchievement("TotalPlays"));
-        Assert.Equal("PLAY 1000 GAMES", achievements.GetTempAchievementName());
+        foreach (var (key, count, result, title) in new[] {
+            ("SkeletonsDefeated", 99, "notEarned", null), ("SkeletonsDefeated", 100, "awarded", "DEFEAT 100 SKELETONS"),
+            ("SkeletonsDefeated", 100, "earned", null), ("TotalDragonsSlain", 1, "awarded", "1ST DRAGON DEFEATED"),
+            ("TotalDragonsSlain", 100, "awarded", "DEFEAT 100 DRAGONS"), ("TotalPlays", 99, "notEarned", null),
+            ("TotalPlays", 100, "awarded", "PLAY 100 GAMES"), ("TotalPlays", 1000, "awarded", "PLAY 1000 GAMES") })
+        {
+            PlayerPrefs.SetInt(key, count);
+            Assert.Equal(result, achievements.CheckAchievement(key));
+            if (title != null) Assert.Equal(title, achievements.GetTempAchievementName());
+        }
     }
 
     [Fact]
