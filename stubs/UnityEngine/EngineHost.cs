@@ -42,7 +42,9 @@ namespace UnityEngine
         internal static float time;
 
         /// <summary>Live objects of the scenes (prefabs and destroyed ones left out), in creation order.</summary>
-        public static IEnumerable<GameObject> Objects => world.Where(go => !go.destroyed && !go.prefab).ToList();
+        public static IEnumerable<GameObject> Objects => Live.ToList();
+
+        internal static IEnumerable<GameObject> Live => world.Where(go => !go.destroyed && !go.prefab);
 
         /// <summary>Forgets every object, scene, key press, saved key and log: a fresh player.</summary>
         public static void Reset()
@@ -206,15 +208,19 @@ namespace UnityEngine
             if (!was && building == null)
             {
                 go.activeSelfValue = value;
-                if (!go.activeInHierarchy) return;
-                foreach (GameObject g in Tree(go).Where(g => g.activeInHierarchy).ToList())
-                {
-                    foreach (Behaviour b in Behaviours(g)) Wake(b);
-                }
+                Enable(go);
                 return;
             }
             if (was && building == null) Disable(go);
             go.activeSelfValue = value;
+        }
+
+        static void Enable(GameObject go)
+        {
+            foreach (GameObject g in Tree(go).Where(g => g.activeInHierarchy).ToList())
+            {
+                foreach (Behaviour b in Behaviours(g)) Wake(b);
+            }
         }
 
         static void Disable(GameObject go)
@@ -267,13 +273,7 @@ namespace UnityEngine
             foreach (Component c in map.Values.OfType<Component>()) Rewire(c, map);
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.localRotation = rotation.Value;
-            if (building == null && copy.activeInHierarchy)
-            {
-                foreach (GameObject g in Tree(copy).Where(g => g.activeInHierarchy).ToList())
-                {
-                    foreach (Behaviour b in Behaviours(g)) Wake(b);
-                }
-            }
+            if (building == null) Enable(copy);
             return (T)map[original];
         }
 
@@ -327,7 +327,7 @@ namespace UnityEngine
             if (target is GameObject go)
             {
                 if (go.activeInHierarchy) Disable(go);
-                foreach (GameObject g in Tree(go).ToList()) MarkDestroyed(g);
+                MarkDestroyed(go);
                 go.transform.parentTransform?.children.Remove(go.transform);
             }
             else if (target is Component c)
@@ -342,13 +342,16 @@ namespace UnityEngine
             }
         }
 
-        static void MarkDestroyed(GameObject go)
+        static void MarkDestroyed(GameObject root)
         {
-            go.destroyed = true;
-            foreach (Component c in go.components)
+            foreach (GameObject go in Tree(root).ToList())
             {
-                c.destroyed = true;
-                if (c is Behaviour b) StopCoroutines(b);
+                go.destroyed = true;
+                foreach (Component c in go.components)
+                {
+                    c.destroyed = true;
+                    if (c is Behaviour b) StopCoroutines(b);
+                }
             }
         }
 
@@ -356,21 +359,10 @@ namespace UnityEngine
         {
             string name = pendingScene;
             pendingScene = null;
-            List<GameObject> old = world.Where(go => !go.persistent && !go.prefab && !go.destroyed).ToList();
-            foreach (GameObject go in old)
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Behaviour b in Behaviours(go))
-                {
-                    StopCoroutines(b);
-                    if (b.enabled && b.awoken) Send(b, "OnDisable");
-                }
-            }
-            foreach (GameObject go in old)
-            {
-                MarkDestroyed(go);
-                go.transform.parentTransform?.children.Remove(go.transform);
-            }
+            // Whole trees go: a DontDestroyOnLoad root keeps its children.
+            List<GameObject> old = Live.Where(go => go.transform.parent == null && !go.persistent).ToList();
+            foreach (GameObject go in old.Where(go => go.activeInHierarchy)) Disable(go);
+            foreach (GameObject go in old) MarkDestroyed(go);
             world.RemoveAll(go => go.destroyed);
             destroys.RemoveAll(d => d.target.destroyed);
             contacts.Clear();
