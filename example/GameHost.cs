@@ -16,6 +16,11 @@ public class GameHost
     /// <summary>About a second of frames, enough for a turn to settle.</summary>
     public const int SettleFrames = 60;
 
+    static readonly Dictionary<string, KeyCode> arrows = new Dictionary<string, KeyCode>
+    {
+        ["left"] = KeyCode.LeftArrow, ["right"] = KeyCode.RightArrow, ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow
+    };
+
     public bool Ended { get; private set; }
 
     public GameHost(string dataPath, int screenWidth, int screenHeight)
@@ -37,17 +42,8 @@ public class GameHost
         string said = "";
         switch (words[0])
         {
-            case "left":
-                EngineHost.PressKey(KeyCode.LeftArrow);
-                break;
-            case "right":
-                EngineHost.PressKey(KeyCode.RightArrow);
-                break;
-            case "up":
-                EngineHost.PressKey(KeyCode.UpArrow);
-                break;
-            case "down":
-                EngineHost.PressKey(KeyCode.DownArrow);
+            case string arrow when arrows.ContainsKey(arrow):
+                EngineHost.PressKey(arrows[arrow]);
                 break;
             case "swipe" when words.Length == 5:
                 float[] p = words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
@@ -93,7 +89,7 @@ public class GameHost
         return "";
     }
 
-    static string Cell(float value, float first, float step) => Math.Clamp((int)Math.Round((value - first) / step), 0, 4).ToString();
+    static int Cell(float value, float first, float step) => Math.Clamp((int)Math.Round((value - first) / step), 0, 4);
 
     /// <summary>The screen as text: scene, board, texts, images, animators and what played.</summary>
     public string Print()
@@ -110,7 +106,7 @@ public class GameHost
                 if (enemy == null && go.GetComponent<Player>() == null) continue;
                 string what = enemy == null ? "Hero " + GameManager.Instance.playerLevel
                     : go.transform.Cast<Transform>().FirstOrDefault(m => m.gameObject.activeSelf)?.name + " " + enemy.enemyLevel;
-                int x = int.Parse(Cell(go.transform.position.x, -20, 10)), z = int.Parse(Cell(go.transform.position.z, -28, 14));
+                int x = Cell(go.transform.position.x, -20, 10), z = Cell(go.transform.position.z, -28, 14);
                 board[4 - z, x] = board[4 - z, x] == null ? what : board[4 - z, x] + "+" + what;
             }
             for (int row = 0; row < 5; row++)
