@@ -29,9 +29,7 @@ public class JobTests
     [Fact]
     public void ArrowKeysSlideTheHeroToTheHouseAndTheEdge()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         s.Do("up");
         Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
         s.Do("up");
@@ -47,9 +45,7 @@ public class JobTests
     [Fact]
     public void SwipeLeansTheHeroAndMovesItPast120Pixels()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         s.Do("swipe 540 500 540 620");
         Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
         Assert.True(Session.HeroAt.z > -28f);
@@ -61,9 +57,7 @@ public class JobTests
     [Fact]
     public void ContactSlaysALowerEnemyAndAnEqualOneKillsBoth()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         Session.Place(2, 0, -14, strongest: true);
         s.Do("up");
         Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
@@ -86,9 +80,7 @@ public class JobTests
     [Fact]
     public void EnemiesShiftStrikeAndOneEnters()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         Enemy walker = Session.Place(1, -20, 28);
         Enemy striker = Session.Place(1, 20, -14);
         s.Do("right");
@@ -104,9 +96,7 @@ public class JobTests
     [Fact]
     public void SlayingTheDragonWinsAndSavesTheBests()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         s.Do("right");
         Session.ClearBoard();
         Session.Place(4096, 20, -14, strongest: true);
@@ -134,9 +124,7 @@ public class JobTests
     [Fact]
     public void LosingBurnsTheHouseAndSavesThePlay()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         Session.Place(8, 0, -14);
         string up = s.Do("up");
         Assert.Contains("effect HouseFire", up);
@@ -153,9 +141,7 @@ public class JobTests
     [Fact]
     public void PauseStopsTheGameAndRetryStartsOver()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         s.Do("up", "pause");
         string time = Session.TextOf("TimerText");
         s.Do("down", "wait 2");
@@ -196,9 +182,7 @@ public class JobTests
     [Fact]
     public void AfterGameOverAgainPlaysAnewAndMenuGoesBack()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         Session.Place(8, 0, -14);
         s.Do("up", "wait 1", "again");
         Assert.Equal("GAME", SceneManager.GetActiveScene().name);
@@ -345,9 +329,7 @@ public class JobTests
     [Fact]
     public void LevelLabelsFollowTheirOwnersAndPulse()
     {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
+        Session s = Session.NewGame();
         Enemy slime = Session.Place(1, 0, -14);
         s.Do("wait 0.1");
         GameObject label = EngineHost.Objects.Single(go => go.activeInHierarchy && go.GetComponent<EnemyLevelText>()?.enemy == slime);

@@ -7,20 +7,12 @@ using Xunit;
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests
 {
-    static Session NewGame()
-    {
-        Session s = new Session();
-        s.Do("play");
-        Session.ClearBoard();
-        return s;
-    }
-
     static Vector3 At(float x, float z) => new Vector3(x, 0, z);
 
     [Fact]
     public void HeroSlidesOverFreeCellsIntoEnemiesAndStopsAtTheHouseAndEdges()
     {
-        NewGame();
+        Session.NewGame();
         Grid grid = Grid.Instance;
         Session.Place(1, -20, 0);
         Assert.Equal(At(20, -14), grid.MoveToNode(At(-20, -14), "right"));
@@ -36,7 +28,7 @@ public class RuleTests
     [Fact]
     public void EnemiesShiftOneFreeCellButNotOffTheEdgeIntoTheHouseOrAnotherEnemy()
     {
-        NewGame();
+        Session.NewGame();
         Grid grid = Grid.Instance;
         Session.Place(1, -20, 0);
         Session.Place(1, -20, 14);
@@ -53,7 +45,7 @@ public class RuleTests
     [Fact]
     public void SpawnsRaiseTheStrongestThenBringWeakOnesThenNearTheTop()
     {
-        NewGame();
+        Session.NewGame();
         EnemyManager manager = EnemyManager.Instance;
         GameObject next = ObjectPooler.SharedInstance.GetPooledObject();
         manager.needNewHighLevelEnemy = true;
@@ -93,7 +85,7 @@ public class RuleTests
     [Fact]
     public void OnlyEnemiesBesideTheHeroStrikeAndBelowOneTheHeroDies()
     {
-        Session s = NewGame();
+        Session s = Session.NewGame();
         GameManager.Instance.playerLevel = 100;
         Session.Place(1, 10, -28);
         Session.Place(2, -10, -28);
@@ -115,7 +107,7 @@ public class RuleTests
     [Fact]
     public void TheTwentyThirdEnemyOnTheBoardLosesTheGame()
     {
-        Session s = NewGame();
+        Session s = Session.NewGame();
         for (int i = 0; i < 22; i++) Session.Place(1, -20 + 10 * (i % 5), -14 + 14 * (i / 5 % 4));
         Assert.True(Player.Instance.canMove);
         Session.Place(1, 20, 28);
@@ -127,7 +119,7 @@ public class RuleTests
     [Fact]
     public void MovesIntoTheHouseAndOffTheBoardAreRefused()
     {
-        Session s = NewGame();
+        Session s = Session.NewGame();
         foreach (var (cell, key) in new[] { (At(10, 0), "left"), (At(-10, 0), "right"), (At(0, 14), "down"), (At(-20, -28), "left"), (At(20, 28), "up") })
         {
             Player.Instance.transform.position = cell;
@@ -200,7 +192,7 @@ public class RuleTests
     [Fact]
     public void SaveKeepsTheBestTimeFewestMovesAndHighScore()
     {
-        NewGame();
+        Session.NewGame();
         PlayerPrefs.SetInt("BestTimeMinutes", 2);
         PlayerPrefs.SetInt("BestTimeSeconds", 30);
         PlayerPrefs.SetInt("FewestMoves", 50);
@@ -227,7 +219,7 @@ public class RuleTests
     [Fact]
     public void ASaveIsDroppedWhenTheHeroHasFallen()
     {
-        Session s = NewGame();
+        Session s = Session.NewGame();
         GameManager.Instance.playerLevel = 1;
         Session.Place(4, 10, -28);
         EnemyManager.Instance.AttackPlayer(Session.HeroAt);

@@ -44,6 +44,15 @@ public sealed class Session
         UnityEngine.Random.InitState(7);
     }
 
+    /// <summary>A game started with `play`, its board cleared.</summary>
+    public static Session NewGame()
+    {
+        Session s = new Session();
+        s.Do("play");
+        ClearBoard();
+        return s;
+    }
+
     public string Do(params string[] commands)
     {
         foreach (string command in commands) Screen = Host.Run(command);
