@@ -210,6 +210,7 @@ public class GameManager : MonoBehaviour
     {
         adInstance.RequestInterstitialAd();
         Player.Instance.canMove = false;
+        Player.Instance.gameOver = true;
         UIManager.Instance.timerOn = false;
         PlayerSettings.Instance.SetPlayCountForAds();
         StartCoroutine(LoseGameSequence());

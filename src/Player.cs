@@ -268,7 +268,7 @@ public class Player : MonoBehaviour {
             }
             Grid.Instance.UpdateGrid();
             // If the game ended during the turn, canMove stays false and input stays blocked.
-            canMove = true;
+            canMove = !gameOver;
         }
         // Records the landing cell as the start of the next move, whether or not the game ended.
         tempVec = transform.position;

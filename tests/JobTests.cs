@@ -5,9 +5,11 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One short test a job of JOBS.md, played through the example's commands.</summary>
-public class JobTests
+/// <summary>One short test a job the game offers, played through the example's commands.</summary>
+public class JobTests : System.IDisposable
 {
+    public void Dispose() => Session.RemoveFolders();
+
     static float Angle(Quaternion a, Quaternion b) => (float)(System.Math.Acos(System.Math.Min(1, System.Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w))) * 360 / System.Math.PI);
 
     [Fact]
@@ -58,23 +60,34 @@ public class JobTests
     public void ContactSlaysALowerEnemyAndAnEqualOneKillsBoth()
     {
         Session s = Session.NewGame();
-        Session.Place(2, 0, -14, strongest: true);
+        Session.Place(2, 20, 28, strongest: true);
+        Session.Place(1, 0, -14);
         s.Do("up");
         Assert.Equal(new Vector3(0, 0, -14), Session.HeroAt);
+        Assert.Equal(4, GameManager.Instance.playerLevel);
+        Assert.Equal(0, GameManager.Instance.score);
+        Assert.Equal(new[] { 1, 2 }, Session.Enemies.Select(e => e.enemyLevel).OrderBy(l => l));
+
+        Session.ClearBoard();
+        Session.Place(2, -20, -14, strongest: true);
+        s.Do("left");
+        Assert.Equal(new Vector3(-20, 0, -14), Session.HeroAt);
         Assert.DoesNotContain(Session.Enemies, e => e.transform.position == Session.HeroAt);
-        Assert.Equal(5, GameManager.Instance.playerLevel);
+        Assert.Equal(6, GameManager.Instance.playerLevel);
         Assert.Equal(2, GameManager.Instance.score);
         Assert.Equal(1, PlayerPrefs.GetInt("SpidersDefeated"));
-        Assert.Contains(Session.Enemies, e => e.enemyLevel == 4);
+        Assert.Equal(new[] { 4 }, Session.Enemies.Select(e => e.enemyLevel));
         Assert.Contains("effect DeathEffect(Clone)", s.Screen);
         Assert.Contains("effect LevelUpEffect(Clone)", s.Screen);
 
         Session.ClearBoard();
-        Enemy twin = Session.Place(5, -20, -14);
-        s.Do("left", "wait 1");
+        Enemy twin = Session.Place(6, 20, -14);
+        s.Do("right", "wait 1");
         Assert.False(Player.Instance.gameObject.activeSelf);
         Assert.False(twin.gameObject.activeSelf);
         Assert.Equal("THEY GOT YOU :(", Session.TextOf("LabelText"));
+        s.Do("background");
+        Assert.False(File.Exists(Session.SavePath));
     }
 
     [Fact]
@@ -122,20 +135,30 @@ public class JobTests
     }
 
     [Fact]
-    public void LosingBurnsTheHouseAndSavesThePlay()
+    public void LosingBurnsTheHouseSavesThePlayAndEndsTheMatch()
     {
-        Session s = Session.NewGame();
-        Session.Place(8, 0, -14);
-        string up = s.Do("up");
-        Assert.Contains("effect HouseFire", up);
-        Assert.Contains("sound Fire", up);
+        Session s = new Session(true, 1080, 1920, null, ("HighScore", 30));
+        (int, float, float)[] slimes = new[] { -20f, -10f, 0f, 10f, 20f }.SelectMany(x => new[] { -28f, -14f, 0f, 14f, 28f }.Select(z => (1, x, z)))
+            .Where(e => (e.x, e.z) != (0f, 0f) && (e.z > -28 || e.x < 10)).ToArray();
+        s.WriteSave(1000, 10, -28, 10, 40, 65, slimes);
+        s.Do("play");
+        string right = s.Do("right");
+        Assert.Equal(23, Session.Enemies.Count);
+        Assert.Contains("effect HouseFire", right);
+        Assert.Contains("sound Fire", right);
         s.Do("wait 1");
-        Assert.True(Player.Instance.gameOver == false && !Player.Instance.gameObject.activeSelf);
         Assert.Equal("THEY GOT YOU :(", Session.TextOf("LabelText"));
         Assert.Equal("-", Session.TextOf("TimeValueText"));
         Assert.Equal("-", Session.TextOf("MovesValueText"));
         Assert.Equal(1, PlayerPrefs.GetInt("TotalPlays"));
-        Assert.True(PlayerPrefs.HasKey("HighScore"));
+        Assert.Equal(40, PlayerPrefs.GetInt("HighScore"));
+
+        s.Do("up", "left");
+        Assert.Equal(new Vector3(20, 0, -28), Session.HeroAt);
+        Assert.Equal("MOVES: 11", Session.TextOf("MoveText"));
+        Assert.Equal(1, PlayerPrefs.GetInt("TotalPlays"));
+        s.Do("background");
+        Assert.False(File.Exists(Session.SavePath));
     }
 
     [Fact]

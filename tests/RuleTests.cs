@@ -5,8 +5,10 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
-public class RuleTests
+public class RuleTests : System.IDisposable
 {
+    public void Dispose() => Session.RemoveFolders();
+
     static Vector3 At(float x, float z) => new Vector3(x, 0, z);
 
     [Fact]

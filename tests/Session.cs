@@ -19,9 +19,12 @@ public sealed class Session
     public readonly GameHost Host;
     public string Screen;
 
+    static readonly List<string> folders = new List<string>();
+
     public Session(bool tutorialDone = true, int width = 1080, int height = 1920, string data = null, params (string key, object value)[] prefs)
     {
         Data = data ?? Path.Combine(Path.GetTempPath(), "slayer-test-" + Guid.NewGuid().ToString("N"));
+        folders.Add(Data);
         foreach (Type type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
@@ -42,6 +45,31 @@ public sealed class Session
         PlayerPrefs.Save();
         Host = new GameHost(Data, width, height);
         UnityEngine.Random.InitState(7);
+    }
+
+    /// <summary>Removes the data folders of the test that ends.</summary>
+    public static void RemoveFolders()
+    {
+        foreach (string folder in folders.Where(Directory.Exists)) Directory.Delete(folder, true);
+        folders.Clear();
+    }
+
+    /// <summary>
+    /// Writes gamesave.save as the game writes it: the hero, counts and time, and the pool's 24
+    /// enemies, the given ones first and on the board (the first is the pool's strongest).
+    /// </summary>
+    public void WriteSave(int level, float x, float z, int moves, int score, float seconds, params (int level, float x, float z)[] enemies)
+    {
+        Save save = new Save { playerLevelSaved = level, playerPositionX = x, playerPositionZ = z, numberOfMovesSaved = moves, scoreSaved = score,
+            timer = seconds, timeMinutes = (int)seconds / 60, timeSeconds = (int)seconds % 60, enemyLevelArrayValue = 3 };
+        for (int i = 0; i < 24; i++)
+        {
+            save.enemyActive.Add(i < enemies.Length);
+            save.enemyLevels.Add(i < enemies.Length ? enemies[i].level : 1);
+            save.enemyPositionX.Add(i < enemies.Length ? enemies[i].x : 0);
+            save.enemyPositionZ.Add(i < enemies.Length ? enemies[i].z : 0);
+        }
+        File.WriteAllText(SavePath, JsonUtility.ToJson(save));
     }
 
     /// <summary>A game started with `play`, its board cleared.</summary>
