@@ -46,11 +46,13 @@ public class GameHost
                 EngineHost.PressKey(arrows[arrow]);
                 break;
             case "swipe" when words.Length == 5:
-                float[] p = words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
-                Swipe(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+                float[] p = words.Skip(1).Select(Number).ToArray();
+                if (p.Any(float.IsNaN)) said = "swipe takes four numbers\n";
+                else Swipe(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
                 break;
             case "wait" when words.Length == 2:
-                EngineHost.Frames((int)(double.Parse(words[1], CultureInfo.InvariantCulture) * 60));
+                if (float.IsNaN(Number(words[1]))) said = "wait takes a number of seconds\n";
+                else EngineHost.Frames((int)(Number(words[1]) * 60));
                 break;
             case "background":
                 EngineHost.ApplicationPause(true);
@@ -68,6 +70,8 @@ public class GameHost
         return said + Print();
     }
 
+    static float Number(string word) => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN;
+
     void Swipe(Vector2 from, Vector2 to)
     {
         EngineHost.SetTouch(from, TouchPhase.Began);
@@ -84,10 +88,13 @@ public class GameHost
     {
         Button button = EngineHost.Objects.Select(go => go.GetComponent<Button>()).FirstOrDefault(b => b != null && b.gameObject.name == name);
         if (button == null) return "no button or command '" + name + "' here\n";
-        if (!button.gameObject.activeInHierarchy || !button.interactable) return "can't click '" + name + "' now\n";
+        if (!button.gameObject.activeInHierarchy || !button.interactable || Hidden(button.gameObject)) return "can't click '" + name + "' now\n";
         button.onClick.Invoke();
         return "";
     }
+
+    /// <summary>What lies on a panel that its Animator hides is not on screen.</summary>
+    static bool Hidden(GameObject go) => go.transform.parent != null && go.transform.parent.gameObject.GetComponentInParent<Animator>() is Animator panel && panel.GetBool("isHidden");
 
     static int Cell(float value, float first, float step) => Math.Clamp((int)Math.Round((value - first) / step), 0, 4);
 
@@ -111,12 +118,11 @@ public class GameHost
             }
             for (int row = 0; row < 5; row++)
             {
-                for (int col = 0; col < 5; col++) screen.Append((board[row, col] ?? ".").PadRight(16));
+                for (int col = 0; col < 5; col++) screen.Append((board[row, col] ?? ".").PadRight(15)).Append(' ');
                 screen.Append('\n');
             }
         }
-        // What lies on a panel that its Animator hides is not on screen.
-        objects.RemoveAll(go => go.transform.parent != null && go.transform.parent.gameObject.GetComponentInParent<Animator>() is Animator panel && panel.GetBool("isHidden"));
+        objects.RemoveAll(Hidden);
         foreach (GameObject go in objects)
         {
             Text text = go.GetComponent<Text>();

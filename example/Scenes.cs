@@ -101,8 +101,9 @@ public static class Scenes
         GameManager gameManager = managers.AddComponent<GameManager>();
         PlayerSettings playerSettings = managers.AddComponent<PlayerSettings>();
         gameManager.adInstance = managers.AddComponent<InterstitialGoogleAd>();
-        // The win sequence runs on this GameManager, which outlives MENU.
+        // The win sequence runs on this GameManager, which outlives MENU: its prefab goes with it.
         gameManager.gameOverDeathEffect = GameOverDeathEffect();
+        gameManager.gameOverDeathEffect.transform.SetParent(managers.transform, false);
 
         new GameObject("MusicManager", typeof(MusicManager), typeof(AudioSource)).GetComponent<AudioSource>().clip = new AudioClip("Music");
         new GameObject("AchievementManager", typeof(AchievementManager));
@@ -181,7 +182,7 @@ public static class Scenes
         player.playerMoveSound = new AudioClip("Move");
         player.playerPunchSound = new AudioClip("Punch");
         player.deathEffect = Effect("DeathEffect", 1f);
-        player.deathEffect.gameObject.AddComponent<SelfDestruct>();
+        player.deathEffect.gameObject.AddComponent<SelfDestruct>().timeInSecondsBeforeDestruction = 0.5f;
         player.levelUpEffect = Effect("LevelUpEffect", 1f);
         player.levelUpEffect.gameObject.AddComponent<AutoScaler>().scaleSpeed = 1f;
         player.levelDownEffect = Effect("LevelDownEffect", 1f);

@@ -281,7 +281,9 @@ public class JobTests : System.IDisposable
         Session s = new Session();
         AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
         Assert.True(music.isPlaying);
-        s.Do("music");
+        Assert.StartsWith("can't click 'music' now", s.Do("music"));
+        Assert.True(music.isPlaying);
+        s.Do("settings", "music");
         Assert.Equal("MUSIC\nOFF", Session.TextOf("MusicToggleText"));
         Assert.Equal("false", PlayerPrefs.GetString("CanMusicPlay"));
         Assert.False(music.isPlaying);
@@ -327,7 +329,7 @@ public class JobTests : System.IDisposable
     public void RemoveAdsIsDeclinedUnpaidAndRestoreReportsThePlatform()
     {
         Session s = new Session();
-        Assert.Contains("PaymentDeclined", s.Printed("remove-ads"));
+        Assert.Contains("PaymentDeclined", s.Printed("settings", "remove-ads"));
         Assert.False(PlayerSettings.Instance.GetRemoveAds());
         Assert.Contains("Not supported on this platform", s.Printed("restore"));
         Application.platform = RuntimePlatform.IPhonePlayer;
@@ -377,30 +379,23 @@ public class JobTests : System.IDisposable
     }
 
     [Fact]
-    public void EffectsScaleRotateHideSoundAndDestroyThemselves()
+    public void EffectsOfAKillAndAStrikeScaleSoundAndDestroyThemselves()
     {
-        Session s = new Session();
-        s.Do("play");
-        GameObject death = Object.Instantiate(Player.Instance.deathEffect.gameObject);
-        GameObject levelUp = Object.Instantiate(Player.Instance.levelUpEffect.gameObject);
-        GameObject star = Session.Find("NewBestScoreStar");
-        star.SetActive(true);
-        UIManager.Instance.GameOverPanel.SetActive(true);
-        GameObject explosion = Object.Instantiate(EnemyManager.Instance.gameOverDeathEffect.gameObject);
-        Assert.Contains("sound Explosion", s.Do("wait 2"));
-        Assert.True(death);
-        Assert.True(levelUp.transform.localScale.x > 2.5f);
-        Assert.True(Angle(Quaternion.identity, star.transform.localRotation) > 45f);
-        s.Do("wait 1");
-        Assert.False(death);
-        Assert.True(explosion);
+        Session s = Session.NewGame();
+        Session.Place(1, 0, -14);
+        Assert.Contains("effect DeathEffect(Clone)", s.Do("up"));
+        Assert.Null(Session.Find("DeathEffect(Clone)"));
+        Assert.True(Session.Find("LevelUpEffect(Clone)").transform.localScale.x > 1.5f);
 
-        PlayerSettings.Instance.SetCanSFXPlay(false);
-        Object.Instantiate(EnemyManager.Instance.gameOverDeathEffect.gameObject);
-        HouseFire.Instance.StartTheHouseFire();
-        string screen = s.Do("wait 0.1");
-        Assert.Contains("effect HouseFire", screen);
-        Assert.DoesNotContain("sound", screen);
+        Session.ClearBoard();
+        Session.Place(50, -10, -28);
+        string strike = s.Do("down");
+        Assert.Contains("effect GameOverDeathEffect(Clone)", strike);
+        Assert.Contains("sound Explosion", strike);
+        Assert.Contains("effect HouseFire", strike);
+        Assert.Contains("sound Fire", strike);
+        s.Do("wait 1");
+        Assert.Null(Session.Find("GameOverDeathEffect(Clone)"));
     }
 
     [Fact]

@@ -51,7 +51,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason { PaymentDeclined }
 
-    public enum InitializationFailureReason { PurchasingUnavailable }
+    public enum InitializationFailureReason { }
 
     public static class GooglePlay
     {
@@ -63,16 +63,14 @@ namespace UnityEngine.Purchasing
         public const string Name = "AppleAppStore";
     }
 
+    /// <summary>Store-specific IDs; the stand-in store sells every product under its own ID, so none are kept.</summary>
     public class IDs : IEnumerable
     {
-        readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-
         public void Add(string id, params string[] stores)
         {
-            foreach (string store in stores) ids[store] = id;
         }
 
-        public IEnumerator GetEnumerator() => ids.GetEnumerator();
+        public IEnumerator GetEnumerator() => Array.Empty<string>().GetEnumerator();
     }
 
     public class StandardPurchasingModule : IPurchasingModule
@@ -128,7 +126,7 @@ namespace UnityEngine.Purchasing
         }
 
         /// <summary>For tests only: the store takes payment for the product and hands it to ProcessPurchase.</summary>
-        public static PurchaseProcessingResult ApprovePurchase(string productId) => store.listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = store.products.WithID(productId) });
+        internal static PurchaseProcessingResult ApprovePurchase(string productId) => store.listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = store.products.WithID(productId) });
 
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {

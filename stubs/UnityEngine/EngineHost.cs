@@ -22,8 +22,6 @@ namespace UnityEngine
             public bool done;
         }
 
-        public const float FrameTime = 1f / 60f;
-
         /// <summary>The host's scene builders by scene name; each creates that scene's objects.</summary>
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
 
@@ -89,7 +87,7 @@ namespace UnityEngine
             {
                 foreach (Behaviour b in Behaviours(world[i]))
                 {
-                    if (!b.started && b.awoken && b.enabled && b.gameObject.activeInHierarchy)
+                    if (!b.started && b.awoken && b.gameObject.activeInHierarchy)
                     {
                         b.started = true;
                         Send(b, "Start");
@@ -160,7 +158,7 @@ namespace UnityEngine
             {
                 foreach (Behaviour b in Behaviours(go))
                 {
-                    if (!b.destroyed && b.enabled && go.activeInHierarchy && (b.started || !startedOnly)) Send(b, message, args);
+                    if (!b.destroyed && go.activeInHierarchy && (b.started || !startedOnly)) Send(b, message, args);
                 }
             }
         }
@@ -198,7 +196,7 @@ namespace UnityEngine
                 b.awoken = true;
                 Send(b, "Awake");
             }
-            if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Send(b, "OnEnable");
+            if (!b.destroyed && b.gameObject.activeInHierarchy) Send(b, "OnEnable");
         }
 
         internal static void SetActive(GameObject go, bool value)
@@ -230,7 +228,7 @@ namespace UnityEngine
                 foreach (Behaviour b in Behaviours(g))
                 {
                     StopCoroutines(b);
-                    if (b.enabled && b.awoken) Send(b, "OnDisable");
+                    if (b.awoken) Send(b, "OnDisable");
                 }
             }
         }
@@ -335,7 +333,7 @@ namespace UnityEngine
                 if (c is Behaviour b)
                 {
                     StopCoroutines(b);
-                    if (b.enabled && b.awoken && c.gameObject.activeInHierarchy) Send(b, "OnDisable");
+                    if (b.awoken && c.gameObject.activeInHierarchy) Send(b, "OnDisable");
                 }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
@@ -359,8 +357,8 @@ namespace UnityEngine
         {
             string name = pendingScene;
             pendingScene = null;
-            // Whole trees go: a DontDestroyOnLoad root keeps its children.
-            List<GameObject> old = Live.Where(go => go.transform.parent == null && !go.persistent).ToList();
+            // Whole trees go, the scene's prefabs too: a DontDestroyOnLoad root keeps its children.
+            List<GameObject> old = world.Where(go => !go.destroyed && go.transform.parent == null && !go.persistent).ToList();
             foreach (GameObject go in old.Where(go => go.activeInHierarchy)) Disable(go);
             foreach (GameObject go in old) MarkDestroyed(go);
             world.RemoveAll(go => go.destroyed);

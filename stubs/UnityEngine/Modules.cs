@@ -7,13 +7,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
     public static class Time
     {
         public static float time => EngineHost.time;
-        public static float deltaTime => EngineHost.FrameTime;
+        public static float deltaTime => 1f / 60f;
     }
 
     public enum KeyCode { UpArrow, DownArrow, RightArrow, LeftArrow }
@@ -127,7 +128,7 @@ namespace UnityEngine
                     {
                         string[] parts = line.Split('\t');
                         if (parts.Length != 3) continue;
-                        string text = parts[2].Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\\\", "\\");
+                        string text = Regex.Unescape(parts[2]);
                         values[parts[1]] = parts[0] == "int" ? int.Parse(text) : text;
                     }
                 }

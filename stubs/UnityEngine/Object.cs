@@ -135,7 +135,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
         internal bool awoken;
         internal bool started;
     }
@@ -167,13 +166,12 @@ namespace UnityEngine
             set => localPosition = parentTransform == null ? value : value - parentTransform.position;
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays = true)
+        /// <summary>Keeps the local position: every caller passes false for worldPositionStays.</summary>
+        public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            Vector3 world = position;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
-            if (worldPositionStays) position = world;
         }
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
