@@ -26,6 +26,7 @@ public class JobTests : System.IDisposable
         Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
         s.Do("wait 4");
         Assert.False(Session.Find("GameGoalPanel").activeSelf);
+        Assert.Equal("TIME: 00:00", Session.TextOf("TimerText"));
     }
 
     [Fact]
@@ -109,29 +110,31 @@ public class JobTests : System.IDisposable
     [Fact]
     public void SlayingTheDragonWinsAndSavesTheBests()
     {
-        Session s = Session.NewGame();
-        s.Do("right");
-        Session.ClearBoard();
-        Session.Place(4096, 20, -14, strongest: true);
-        Enemy[] bystanders = { Session.Place(1, -20, 28), Session.Place(1, -20, 0), Session.Place(2, 0, 28) };
-        GameManager.Instance.playerLevel = 5000;
-        UIManager.Instance.timer = 59.5f;
-        s.Do("up");
-        Assert.DoesNotContain(bystanders, e => e.gameObject.activeSelf);
-        Assert.Equal(4096 + 10000 / 1 + 2000 / 60, GameManager.Instance.score);
+        Session s = new Session();
+        s.WriteSave(5000, 0, -28, 30, 40, 65, (4096, 0, -14), (1, -20, 28), (1, -20, 0), (2, 0, 28));
+        s.Do("play");
+        string up = s.Do("up");
+        Assert.Empty(Session.Enemies);
+        Assert.Equal(3, up.Split("effect GameOverDeathEffect(Clone)").Length - 1);
+        // The winning move is counted once the hero lands, after the score.
+        Assert.Equal(40 + 4096 + 10000 / 30 + 2000 / (66 + 1), GameManager.Instance.score);
         Assert.Equal("YOU SLAYED THE DRAGON :D", Session.TextOf("LabelText"));
-        Assert.Equal("00:59", Session.TextOf("TimeValueText"));
+        Assert.Equal("01:06", Session.TextOf("TimeValueText"));
+        Assert.Equal("31", Session.TextOf("MovesValueText"));
         Assert.Equal(GameManager.Instance.score, PlayerPrefs.GetInt("HighScore"));
-        Assert.Equal(2, PlayerPrefs.GetInt("FewestMoves"));
-        Assert.Equal(59, PlayerPrefs.GetInt("BestTimeSeconds"));
+        Assert.Equal(31, PlayerPrefs.GetInt("FewestMoves"));
+        Assert.Equal(66, PlayerPrefs.GetInt("BestTimeMinutes") * 60 + PlayerPrefs.GetInt("BestTimeSeconds"));
         Assert.Equal(1, PlayerPrefs.GetInt("TotalPlays"));
         Assert.Equal(1, PlayerPrefs.GetInt("TotalDragonsSlain"));
         Assert.Equal(Color.yellow, Session.Find("BestScoreText").GetComponent<Text>().color);
-        Assert.True(Session.Find("NewBestScoreStar").activeSelf);
+        Quaternion star = Session.Find("NewBestScoreStar").transform.localRotation;
         Assert.False(UIManager.Instance.achievementAlert.GetBool("isHidden"));
         Assert.Equal("1ST DRAGON DEFEATED", Session.TextOf("AchievementAlertText"));
-        s.Do("wait 3");
+        s.Do("wait 2");
         Assert.Equal("SLAY DRAGON IN 40 MOVES OR LESS", Session.TextOf("AchievementAlertText"));
+        Assert.True(Angle(star, Session.Find("NewBestScoreStar").transform.localRotation) > 45f);
+        s.Do("background");
+        Assert.False(File.Exists(Session.SavePath));
     }
 
     [Fact]
@@ -172,6 +175,7 @@ public class JobTests : System.IDisposable
         Assert.Equal(time, Session.TextOf("TimerText"));
         s.Do("resume", "down");
         Assert.Equal(new Vector3(0, 0, -28), Session.HeroAt);
+        Assert.NotEqual(time, Session.TextOf("TimerText"));
         s.Do("pause", "retry");
         Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
         Assert.Equal(3, Session.Enemies.Count);
@@ -181,10 +185,12 @@ public class JobTests : System.IDisposable
     [Fact]
     public void SaveAndMenuThenPlayResumesTheBoard()
     {
-        Session s = new Session();
-        s.Do("play", "up");
+        Session s = Session.NewGame();
+        Session.Place(2, 0, -14, strongest: true);
+        s.Do("up", "wait 5", "pause");
         string board = s.Screen.Split("MoveText")[0].Split("==\n")[1];
-        s.Do("pause", "save-and-menu");
+        Assert.Equal("TIME: 00:06", Session.TextOf("TimerText"));
+        s.Do("save-and-menu");
         Assert.Equal("MENU", SceneManager.GetActiveScene().name);
         Assert.True(File.Exists(Session.SavePath));
         s.Do("quit");
@@ -192,6 +198,8 @@ public class JobTests : System.IDisposable
         s.Do("play");
         Assert.Equal(board, s.Screen.Split("MoveText")[0].Split("==\n")[1]);
         Assert.Equal("MOVES: 1", Session.TextOf("MoveText"));
+        Assert.Equal(2, GameManager.Instance.score);
+        Assert.Equal("TIME: 00:07", Session.TextOf("TimerText"));
         Assert.False(File.Exists(Session.SavePath));
 
         s.Do("background");
@@ -205,17 +213,28 @@ public class JobTests : System.IDisposable
     [Fact]
     public void AfterGameOverAgainPlaysAnewAndMenuGoesBack()
     {
-        Session s = Session.NewGame();
-        Session.Place(8, 0, -14);
-        s.Do("up", "wait 1", "again");
+        Session s = new Session();
+        s.WriteSave(40, 0, -28, 10, 40, 65, (64, 0, -14));
+        s.Do("play", "up", "wait 1");
+        File.WriteAllText(Session.SavePath, "{}");
+        s.Do("again");
         Assert.Equal("GAME", SceneManager.GetActiveScene().name);
         Assert.True(Player.Instance.gameObject.activeSelf);
-        Assert.Equal(3, GameManager.Instance.playerLevel);
+        Assert.Equal((3, 0), (GameManager.Instance.playerLevel, GameManager.Instance.score));
         Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+        Assert.False(File.Exists(Session.SavePath));
+
         Session.ClearBoard();
-        Session.Place(8, 0, -14);
-        s.Do("up", "wait 1", "menu");
+        Session.Place(2, 0, -14, strongest: true);
+        s.Do("up");
+        Session.ClearBoard();
+        Session.Place(8, -20, -14);
+        s.Do("left", "wait 1");
+        File.WriteAllText(Session.SavePath, "{}");
+        s.Do("menu");
         Assert.Equal("MENU", SceneManager.GetActiveScene().name);
+        Assert.Equal((3, 0, 0), (GameManager.Instance.playerLevel, GameManager.Instance.numberOfMoves, GameManager.Instance.score));
+        Assert.False(File.Exists(Session.SavePath));
     }
 
     [Fact]
@@ -293,8 +312,13 @@ public class JobTests : System.IDisposable
         s.Do("sfx");
         Assert.Equal("SFX\nOFF", Session.TextOf("SFXToggleText"));
         Assert.Equal("false", PlayerPrefs.GetString("CanSFXPlay"));
-        s.Do("play", "up");
-        Assert.DoesNotContain("sound", s.Screen);
+        s.Do("play");
+        Session.ClearBoard();
+        Session.Place(50, -20, -14);
+        string strike = s.Do("left");
+        Assert.Contains("effect GameOverDeathEffect(Clone)", strike);
+        Assert.Contains("effect HouseFire", strike);
+        Assert.DoesNotContain("sound", strike);
     }
 
     [Fact]
@@ -317,11 +341,29 @@ public class JobTests : System.IDisposable
     [Fact]
     public void AnAdShowsOnceMoreThanTwoPlaysAreCounted()
     {
-        Session s = new Session();
-        s.Do("play");
-        Assert.DoesNotContain("[ad]", s.Printed("pause", "retry", "pause", "retry"));
-        Assert.Equal(2, PlayerPrefs.GetInt("PlayCountForAds"));
-        Assert.Contains("[ad] placeholder", s.Printed("pause", "retry"));
+        Session s = new Session(true, 1080, 1920, null, ("PlayCountForAds", 3));
+        bool Ad(params string[] commands) => s.Printed(commands).Contains("[ad] placeholder");
+        void Lose()
+        {
+            Session.ClearBoard();
+            Session.Place(8, 0, -14);
+            s.Do("up", "wait 1");
+        }
+        // The count: 3 at start; each retry and each loss add one; an ad sets it back to 0.
+        Assert.True(Ad("play"));
+        Assert.False(Ad("pause", "retry", "pause", "retry"));
+        Assert.True(Ad("pause", "retry"));
+        s.Do("pause", "retry");
+        Lose();
+        Assert.False(Ad("again"));
+        Lose();
+        Assert.True(Ad("again"));
+        s.Do("pause", "retry");
+        Lose();
+        Assert.False(Ad("menu"));
+        Assert.False(Ad("play"));
+        Lose();
+        Assert.True(Ad("menu"));
         Assert.Equal(0, PlayerPrefs.GetInt("PlayCountForAds"));
     }
 
@@ -342,13 +384,18 @@ public class JobTests : System.IDisposable
     }
 
     [Fact]
-    public void TallPhoneGetsTheLargeLayout()
+    public void TallPhoneGetsTheLargeLayoutAndOthersKeepTheSmallOne()
     {
         Session s = new Session(true, 1125, 2436);
         s.Do("play");
         Assert.Equal(53f, Camera.main.orthographicSize);
         Assert.Equal(new Vector2(750, 1500), Session.Find("Canvas").GetComponent<CanvasScaler>().referenceResolution);
         Assert.Equal(1840f - 42f, Session.Find("TopWindow").transform.localPosition.y);
+
+        new Session().Do("play");
+        Assert.Equal(45f, Camera.main.orthographicSize);
+        Assert.Equal(new Vector2(1080, 1920), Session.Find("Canvas").GetComponent<CanvasScaler>().referenceResolution);
+        Assert.Equal(1840f, Session.Find("TopWindow").transform.localPosition.y);
     }
 
     [Fact]
@@ -365,17 +412,20 @@ public class JobTests : System.IDisposable
         Assert.Equal("4", heroLabel.text);
         Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -19)), (Vector2)heroLabel.transform.position);
         Assert.Equal(14, heroLabel.fontSize);
-        Player.Instance.UpAndDownLevelParticles("down");
-        EngineHost.Frames(3);
+
+        Session.ClearBoard();
+        Session.Place(1, -10, -28);
+        Assert.Contains("effect LevelDownEffect(Clone)", s.Do("down"));
+        Assert.Equal("3", heroLabel.text);
         Assert.True(heroLabel.fontSize > 14);
-        Assert.Contains("effect LevelDownEffect(Clone)", s.Do("wait 0.2"));
+        s.Do("wait 0.2");
         Assert.Equal(14, heroLabel.fontSize);
 
         GameObject follower = Session.Find("LevelUpAndDownText");
-        Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -9)), (Vector2)follower.transform.position);
-        Object.Destroy(Player.Instance.gameObject);
-        EngineHost.Frames(2);
+        Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -23)), (Vector2)follower.transform.position);
+        s.Do("pause", "retry");
         Assert.False(follower);
+        Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(new Vector3(0, 0, -23)), (Vector2)Session.Find("LevelUpAndDownText").transform.position);
     }
 
     [Fact]

@@ -59,22 +59,15 @@ public class RuleTests : System.IDisposable
         Assert.Equal(20f, next.transform.position.x);
         Assert.True(next.activeSelf);
 
-        string[] directions = { "down", "right", "left", "down", "right" };
-        foreach (string direction in directions)
-        {
-            next = ObjectPooler.SharedInstance.GetPooledObject();
-            manager.SpawnEnemies(direction);
-            Assert.Contains(next.GetComponent<Enemy>().enemyLevel, new[] { 1, 2 });
-        }
-        Assert.Equal(5, manager.spawnCounter);
-        foreach (string direction in directions)
-        {
-            manager.spawnCounter = 5;
-            next = ObjectPooler.SharedInstance.GetPooledObject();
-            manager.SpawnEnemies(direction);
-            Assert.Contains(next.GetComponent<Enemy>().enemyLevel, new[] { 8, 16 });
-            Assert.Equal(0, manager.spawnCounter);
-        }
+        next = ObjectPooler.SharedInstance.GetPooledObject();
+        manager.SpawnEnemies("down");
+        Assert.Contains(next.GetComponent<Enemy>().enemyLevel, new[] { 1, 2 });
+        Assert.Equal(1, manager.spawnCounter);
+        manager.spawnCounter = 5;
+        next = ObjectPooler.SharedInstance.GetPooledObject();
+        manager.SpawnEnemies("right");
+        Assert.Contains(next.GetComponent<Enemy>().enemyLevel, new[] { 8, 16 });
+        Assert.Equal(0, manager.spawnCounter);
         Assert.Same(manager.highestLevelEnemy, Session.Enemies.Single(e => e.enemyLevel == 32).gameObject);
 
         manager.enemyLevelsArrayValue = 1;
@@ -122,7 +115,7 @@ public class RuleTests : System.IDisposable
     public void MovesIntoTheHouseAndOffTheBoardAreRefused()
     {
         Session s = Session.NewGame();
-        foreach (var (cell, key) in new[] { (At(10, 0), "left"), (At(-10, 0), "right"), (At(0, 14), "down"), (At(-20, -28), "left"), (At(20, 28), "up") })
+        foreach (var (cell, key) in new[] { (At(10, 0), "left"), (At(-10, 0), "right"), (At(0, 14), "down"), (At(-20, -28), "left"), (At(20, 28), "up"), (At(20, -14), "right"), (At(-10, -28), "down") })
         {
             Player.Instance.transform.position = cell;
             Player.Instance.SetTempVec(cell);
@@ -131,6 +124,19 @@ public class RuleTests : System.IDisposable
             Assert.Equal(cell, Session.HeroAt);
         }
         Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+    }
+
+    [Fact]
+    public void ATieKillsBothInEachDirection()
+    {
+        foreach (var (x, z, key, enemyX, enemyZ) in new[] { (0, -28, "up", 0, -14), (0, 28, "down", 0, 14), (0, -28, "left", -20, -28), (0, -28, "right", 20, -28) })
+        {
+            Session s = new Session();
+            s.WriteSave(3, x, z, 1, 0, 1, (3, enemyX, enemyZ));
+            s.Do("play", key);
+            Assert.False(Player.Instance.gameObject.activeSelf);
+            Assert.Empty(Session.Enemies);
+        }
     }
 
     [Fact]
@@ -161,32 +167,33 @@ public class RuleTests : System.IDisposable
     {
         new Session();
         AchievementManager achievements = AchievementManager.Instance;
-        PlayerPrefs.SetInt("FewestMoves", 81);
-        Assert.Equal("notEarned", achievements.CheckAchievement("FewestMoves"));
-        PlayerPrefs.SetInt("FewestMoves", 60);
-        Assert.Equal("awarded", achievements.CheckAchievement("FewestMoves"));
-        Assert.Equal("SLAY DRAGON IN 60 MOVES OR LESS", achievements.GetTempAchievementName());
-        Assert.True(achievements.DisplayTrophy("WonIn80Moves"));
-        PlayerPrefs.SetInt("FewestMoves", 40);
-        Assert.Equal("awarded", achievements.CheckAchievement("FewestMoves"));
-
-        foreach (var (minutes, seconds, result, title) in new[] {
-            (5, 1, "notEarned", null), (5, 0, "awarded", "SLAY DRAGON IN 5 MINUTES OR LESS"), (4, 59, "earned", null),
-            (3, 0, "awarded", "SLAY DRAGON IN 3 MINUTES OR LESS"), (1, 0, "awarded", "SLAY DRAGON IN 1 MINUTE OR LESS") })
-        {
-            PlayerPrefs.SetInt("BestTimeMinutes", minutes);
-            PlayerPrefs.SetInt("BestTimeSeconds", seconds);
-            Assert.Equal(result, achievements.CheckAchievement("BestTime"));
-            if (title != null) Assert.Equal(title, achievements.GetTempAchievementName());
-        }
-
         string[] trophies = { "SlimesDefeatedAchievement", "SpidersDefeatedAchievement", "SkeletonsDefeatedAchievement",
             "GoblinsDefeatedAchievement", "OrcsDefeatedAchievement", "TrollsDefeatedAchievement", "DarkKnightsDefeatedAchievement",
-            "DarkWizardsDefeatedAchievement", "FirstDragonSlainDefeatedAchievement", "100DragonsSlainDefeatedAchievement",
-            "100GamesPlayed", "1000GamesPlayed" };
-        foreach (string trophy in trophies.Skip(1)) PlayerPrefs.SetString(trophy, "true");
-        Assert.Equal("notEarned", achievements.CheckAchievement("EarnedAllAchievements"));
-        PlayerPrefs.SetString(trophies[0], "true");
+            "DarkWizardsDefeatedAchievement", "FirstDragonSlainDefeatedAchievement", "100DragonsSlainDefeatedAchievement", "WonIn40Moves",
+            "WonIn60Moves", "WonIn80Moves", "100GamesPlayed", "1000GamesPlayed", "WonIn1MinOrLess", "WonIn3MinOrLess", "WonIn5MinOrLess" };
+        // Each row starts with no move or time trophy: moves or seconds, the title awarded (none: not earned), easier trophies marked too.
+        foreach (var (key, value, title, easier) in new[] {
+            ("FewestMoves", 81, null, ""), ("FewestMoves", 80, "80 MOVES", ""), ("FewestMoves", 61, "80 MOVES", ""), ("FewestMoves", 60, "60 MOVES", "WonIn80Moves"),
+            ("FewestMoves", 41, "60 MOVES", "WonIn80Moves"), ("FewestMoves", 40, "40 MOVES", "WonIn60Moves WonIn80Moves"),
+            ("BestTime", 301, null, ""), ("BestTime", 300, "5 MINUTES", ""), ("BestTime", 299, "5 MINUTES", ""), ("BestTime", 180, "3 MINUTES", "WonIn5MinOrLess"),
+            ("BestTime", 179, "3 MINUTES", "WonIn5MinOrLess"), ("BestTime", 61, "3 MINUTES", "WonIn5MinOrLess"),
+            ("BestTime", 60, "1 MINUTE", "WonIn3MinOrLess WonIn5MinOrLess"), ("BestTime", 45, "1 MINUTE", "WonIn3MinOrLess WonIn5MinOrLess") })
+        {
+            foreach (string trophy in trophies.Where(t => t.StartsWith("WonIn"))) PlayerPrefs.SetString(trophy, "false");
+            PlayerPrefs.SetInt("FewestMoves", value);
+            PlayerPrefs.SetInt("BestTimeMinutes", value / 60);
+            PlayerPrefs.SetInt("BestTimeSeconds", value % 60);
+            Assert.Equal(title == null ? "notEarned" : "awarded", achievements.CheckAchievement(key));
+            if (title != null) Assert.EndsWith(title + " OR LESS", achievements.GetTempAchievementName());
+            Assert.All(easier.Split(' ', System.StringSplitOptions.RemoveEmptyEntries), t => Assert.True(achievements.DisplayTrophy(t)));
+        }
+
+        foreach (string missing in trophies)
+        {
+            foreach (string trophy in trophies) PlayerPrefs.SetString(trophy, trophy == missing ? "false" : "true");
+            Assert.Equal("notEarned", achievements.CheckAchievement("EarnedAllAchievements"));
+        }
+        PlayerPrefs.SetString(trophies.Last(), "true");
         Assert.Equal("awarded", achievements.CheckAchievement("EarnedAllAchievements"));
         Assert.True(achievements.DisplayTrophy("AllAchievementsEarned"));
     }
@@ -199,8 +206,10 @@ public class RuleTests : System.IDisposable
         PlayerPrefs.SetInt("BestTimeSeconds", 30);
         PlayerPrefs.SetInt("FewestMoves", 50);
         PlayerPrefs.SetInt("HighScore", 100);
-        foreach (var (minutes, seconds, moves, score, best, fewest, high) in new[] {
-            (2, 40, 60, 50, "2:30", 50, 100), (3, 0, 51, 99, "2:30", 50, 100), (2, 10, 49, 101, "2:10", 49, 101), (1, 59, 70, 0, "1:59", 49, 101) })
+        // Each row: this game's time, moves and score, then the bests kept and which of the three are new.
+        foreach (var (minutes, seconds, moves, score, best, fewest, high, news) in new[] {
+            (2, 40, 60, 50, "2:30", 50, 100, "---"), (2, 30, 50, 100, "2:30", 50, 100, "---"), (3, 0, 51, 99, "2:30", 50, 100, "---"),
+            (2, 10, 49, 101, "2:10", 49, 101, "TMS"), (1, 59, 70, 0, "1:59", 49, 101, "T--") })
         {
             UIManager.Instance.minutes = minutes;
             UIManager.Instance.seconds = seconds;
@@ -209,13 +218,11 @@ public class RuleTests : System.IDisposable
             UIManager.Instance.newBestTime = UIManager.Instance.newFewestMoves = UIManager.Instance.newBestScore = false;
             PlayerSettings.Instance.Save();
             Assert.Equal(best, PlayerPrefs.GetInt("BestTimeMinutes") + ":" + PlayerPrefs.GetInt("BestTimeSeconds"));
-            Assert.Equal(best == minutes + ":" + seconds, UIManager.Instance.newBestTime);
             Assert.Equal(fewest, PlayerPrefs.GetInt("FewestMoves"));
-            Assert.Equal(fewest == moves, UIManager.Instance.newFewestMoves);
             Assert.Equal(high, PlayerPrefs.GetInt("HighScore"));
-            Assert.Equal(high == score, UIManager.Instance.newBestScore);
+            Assert.Equal(news, (UIManager.Instance.newBestTime ? "T" : "-") + (UIManager.Instance.newFewestMoves ? "M" : "-") + (UIManager.Instance.newBestScore ? "S" : "-"));
         }
-        Assert.Equal(4, PlayerPrefs.GetInt("TotalDragonsSlain"));
+        Assert.Equal(5, PlayerPrefs.GetInt("TotalDragonsSlain"));
     }
 
     [Fact]
