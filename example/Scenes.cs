@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,14 +11,8 @@ using UnityEngine.UI;
 public static class Scenes
 {
     // AchievementManager's save names, then the trophy for earning them all.
-    static readonly string[] trophyNames = {"SlimesDefeatedAchievement", "SpidersDefeatedAchievement", "SkeletonsDefeatedAchievement",
-        "GoblinsDefeatedAchievement", "OrcsDefeatedAchievement", "TrollsDefeatedAchievement", "DarkKnightsDefeatedAchievement",
-        "DarkWizardsDefeatedAchievement", "FirstDragonSlainDefeatedAchievement", "100DragonsSlainDefeatedAchievement", "WonIn40Moves",
-        "WonIn60Moves", "WonIn80Moves", "100GamesPlayed", "1000GamesPlayed", "WonIn1MinOrLess", "WonIn3MinOrLess", "WonIn5MinOrLess",
-        "AllAchievementsEarned"};
-
-    static readonly string[] modelNames = {"Pig", "Slime", "Spider", "Skeleton", "ArmouredSkeleton", "Goblin", "ArmouredGoblin",
-        "Orc", "ArmouredOrc", "Troll", "ArmouredTroll", "DarkKnight", "DarkWizard", "Dragon"};
+    static readonly string[] trophyNames = ((string[])typeof(AchievementManager).GetField("achievementSaveNames", BindingFlags.NonPublic | BindingFlags.Instance)
+        .GetValue(new AchievementManager())).Append("AllAchievementsEarned").ToArray();
 
     public static void Register()
     {
@@ -196,26 +192,13 @@ public static class Scenes
         Enemy enemy = enemyPrefab.AddComponent<Enemy>();
         enemy.enemyMoveSound = new AudioClip("EnemyMove");
         enemy.enemyPunchSound = new AudioClip("EnemyPunch");
-        GameObject[] models = new GameObject[modelNames.Length];
-        for (int i = 0; i < models.Length; i++)
+        foreach (FieldInfo field in typeof(Enemy).GetFields().Where(f => f.Name.EndsWith("Model")))
         {
-            models[i] = new GameObject(modelNames[i]);
-            models[i].transform.SetParent(enemyPrefab.transform, false);
+            // A model child for each model field, named by it: armouredOrcModel is "ArmouredOrc".
+            GameObject model = new GameObject(char.ToUpper(field.Name[0]) + field.Name[1..^5]);
+            model.transform.SetParent(enemyPrefab.transform, false);
+            field.SetValue(enemy, model);
         }
-        enemy.pigModel = models[0];
-        enemy.slimeModel = models[1];
-        enemy.spiderModel = models[2];
-        enemy.skeletonModel = models[3];
-        enemy.armouredSkeletonModel = models[4];
-        enemy.goblinModel = models[5];
-        enemy.armouredGoblinModel = models[6];
-        enemy.orcModel = models[7];
-        enemy.armouredOrcModel = models[8];
-        enemy.trollModel = models[9];
-        enemy.armouredTrollModel = models[10];
-        enemy.darkKnightModel = models[11];
-        enemy.darkWizardModel = models[12];
-        enemy.dragonModel = models[13];
         EngineHost.MakePrefab(enemyPrefab);
 
         // Start order matters: EnemyManager, then ObjectPooler, then UIManager.

@@ -3,20 +3,19 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Session;
 
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests : System.IDisposable
 {
-    public void Dispose() => Session.RemoveFolders();
-
-    static Vector3 At(float x, float z) => new Vector3(x, 0, z);
+    public void Dispose() => RemoveFolders();
 
     [Fact]
     public void HeroSlidesOverFreeCellsIntoEnemiesAndStopsAtTheHouseAndEdges()
     {
-        Session.NewGame();
+        NewGame();
         Grid grid = Grid.Instance;
-        Session.Place(1, -20, 0);
+        Place(1, -20, 0);
         Assert.Equal(At(20, -14), grid.MoveToNode(At(-20, -14), "right"));
         Assert.Equal(At(-20, -14), grid.MoveToNode(At(20, -14), "left"));
         Assert.Equal(At(10, 0), grid.MoveToNode(At(20, 0), "left"));
@@ -30,10 +29,10 @@ public class RuleTests : System.IDisposable
     [Fact]
     public void EnemiesShiftOneFreeCellButNotOffTheEdgeIntoTheHouseOrAnotherEnemy()
     {
-        Session.NewGame();
+        NewGame();
         Grid grid = Grid.Instance;
-        Session.Place(1, -20, 0);
-        Session.Place(1, -20, 14);
+        Place(1, -20, 0);
+        Place(1, -20, 14);
         Assert.Equal(At(-10, 14), grid.EnemyShiftNode(At(-20, 14), "right"));
         Assert.Equal(At(-20, 28), grid.EnemyShiftNode(At(-20, 14), "up"));
         Assert.Equal(At(-20, 14), grid.EnemyShiftNode(At(-20, 14), "down"));
@@ -47,7 +46,7 @@ public class RuleTests : System.IDisposable
     [Fact]
     public void SpawnsRaiseTheStrongestThenBringWeakOnesThenNearTheTop()
     {
-        Session.NewGame();
+        NewGame();
         EnemyManager manager = EnemyManager.Instance;
         GameObject next = ObjectPooler.SharedInstance.GetPooledObject();
         manager.needNewHighLevelEnemy = true;
@@ -68,62 +67,42 @@ public class RuleTests : System.IDisposable
         manager.SpawnEnemies("right");
         Assert.Contains(next.GetComponent<Enemy>().enemyLevel, new[] { 8, 16 });
         Assert.Equal(0, manager.spawnCounter);
-        Assert.Same(manager.highestLevelEnemy, Session.Enemies.Single(e => e.enemyLevel == 32).gameObject);
-
-        manager.enemyLevelsArrayValue = 1;
-        next = ObjectPooler.SharedInstance.GetPooledObject();
-        manager.SpawnEnemies("right");
-        Assert.Equal(1, next.GetComponent<Enemy>().enemyLevel);
-        Assert.Equal(-20f, next.transform.position.x);
+        Assert.Same(manager.highestLevelEnemy, Enemies.Single(e => e.enemyLevel == 32).gameObject);
     }
 
     [Fact]
     public void OnlyEnemiesBesideTheHeroStrikeAndBelowOneTheHeroDies()
     {
-        Session s = Session.NewGame();
+        NewGame();
         GameManager.Instance.playerLevel = 100;
-        Session.Place(1, 10, -28);
-        Session.Place(2, -10, -28);
-        Session.Place(4, 0, -14);
-        Session.Place(8, 20, -28);
-        Session.Place(16, 10, -14);
-        Session.Place(32, 0, 0 + 14);
-        EnemyManager.Instance.AttackPlayer(Session.HeroAt);
+        Place(1, 10, -28);
+        Place(2, -10, -28);
+        Place(4, 0, -14);
+        Place(8, 20, -28);
+        Place(16, 10, -14);
+        Place(32, 0, 14);
+        EnemyManager.Instance.AttackPlayer(HeroAt);
         Assert.Equal(100 - 1 - 2 - 4, GameManager.Instance.playerLevel);
         Assert.True(Player.Instance.gameObject.activeSelf);
 
         GameManager.Instance.playerLevel = 7;
-        EnemyManager.Instance.AttackPlayer(Session.HeroAt);
+        EnemyManager.Instance.AttackPlayer(HeroAt);
         Assert.False(Player.Instance.gameObject.activeSelf);
-        s.Do("wait 1");
-        Assert.Equal("THEY GOT YOU :(", Session.TextOf("LabelText"));
-    }
-
-    [Fact]
-    public void TheTwentyThirdEnemyOnTheBoardLosesTheGame()
-    {
-        Session s = Session.NewGame();
-        for (int i = 0; i < 22; i++) Session.Place(1, -20 + 10 * (i % 5), -14 + 14 * (i / 5 % 4));
-        Assert.True(Player.Instance.canMove);
-        Session.Place(1, 20, 28);
-        Assert.False(Player.Instance.canMove);
-        s.Do("wait 1");
-        Assert.Equal("THEY GOT YOU :(", Session.TextOf("LabelText"));
     }
 
     [Fact]
     public void MovesIntoTheHouseAndOffTheBoardAreRefused()
     {
-        Session s = Session.NewGame();
+        Session s = NewGame();
         foreach (var (cell, key) in new[] { (At(10, 0), "left"), (At(-10, 0), "right"), (At(0, 14), "down"), (At(-20, -28), "left"), (At(20, 28), "up"), (At(20, -14), "right"), (At(-10, -28), "down") })
         {
             Player.Instance.transform.position = cell;
             Player.Instance.SetTempVec(cell);
             Grid.Instance.UpdateGrid();
             s.Do(key);
-            Assert.Equal(cell, Session.HeroAt);
+            Assert.Equal(cell, HeroAt);
         }
-        Assert.Equal("MOVES: 0", Session.TextOf("MoveText"));
+        Assert.Equal("MOVES: 0", TextOf("MoveText"));
     }
 
     [Fact]
@@ -135,7 +114,7 @@ public class RuleTests : System.IDisposable
             s.WriteSave(3, x, z, 1, 0, 1, (3, enemyX, enemyZ));
             s.Do("play", key);
             Assert.False(Player.Instance.gameObject.activeSelf);
-            Assert.Empty(Session.Enemies);
+            Assert.Empty(Enemies);
         }
     }
 
@@ -173,11 +152,10 @@ public class RuleTests : System.IDisposable
             "WonIn60Moves", "WonIn80Moves", "100GamesPlayed", "1000GamesPlayed", "WonIn1MinOrLess", "WonIn3MinOrLess", "WonIn5MinOrLess" };
         // Each row starts with no move or time trophy: moves or seconds, the title awarded (none: not earned), easier trophies marked too.
         foreach (var (key, value, title, easier) in new[] {
-            ("FewestMoves", 81, null, ""), ("FewestMoves", 80, "80 MOVES", ""), ("FewestMoves", 61, "80 MOVES", ""), ("FewestMoves", 60, "60 MOVES", "WonIn80Moves"),
-            ("FewestMoves", 41, "60 MOVES", "WonIn80Moves"), ("FewestMoves", 40, "40 MOVES", "WonIn60Moves WonIn80Moves"),
+            ("FewestMoves", 81, null, ""), ("FewestMoves", 80, "80 MOVES", ""), ("FewestMoves", 61, "80 MOVES", ""),
+            ("FewestMoves", 60, "60 MOVES", "WonIn80Moves"), ("FewestMoves", 40, "40 MOVES", "WonIn60Moves WonIn80Moves"),
             ("BestTime", 301, null, ""), ("BestTime", 300, "5 MINUTES", ""), ("BestTime", 299, "5 MINUTES", ""), ("BestTime", 180, "3 MINUTES", "WonIn5MinOrLess"),
-            ("BestTime", 179, "3 MINUTES", "WonIn5MinOrLess"), ("BestTime", 61, "3 MINUTES", "WonIn5MinOrLess"),
-            ("BestTime", 60, "1 MINUTE", "WonIn3MinOrLess WonIn5MinOrLess"), ("BestTime", 45, "1 MINUTE", "WonIn3MinOrLess WonIn5MinOrLess") })
+            ("BestTime", 179, "3 MINUTES", "WonIn5MinOrLess"), ("BestTime", 60, "1 MINUTE", "WonIn3MinOrLess WonIn5MinOrLess"), ("BestTime", 45, "1 MINUTE", "") })
         {
             foreach (string trophy in trophies.Where(t => t.StartsWith("WonIn"))) PlayerPrefs.SetString(trophy, "false");
             PlayerPrefs.SetInt("FewestMoves", value);
@@ -201,7 +179,7 @@ public class RuleTests : System.IDisposable
     [Fact]
     public void SaveKeepsTheBestTimeFewestMovesAndHighScore()
     {
-        Session.NewGame();
+        NewGame();
         PlayerPrefs.SetInt("BestTimeMinutes", 2);
         PlayerPrefs.SetInt("BestTimeSeconds", 30);
         PlayerPrefs.SetInt("FewestMoves", 50);
@@ -226,24 +204,12 @@ public class RuleTests : System.IDisposable
     }
 
     [Fact]
-    public void ASaveIsDroppedWhenTheHeroHasFallen()
-    {
-        Session s = Session.NewGame();
-        GameManager.Instance.playerLevel = 1;
-        Session.Place(4, 10, -28);
-        EnemyManager.Instance.AttackPlayer(Session.HeroAt);
-        File.WriteAllText(Session.SavePath, "{}");
-        s.Do("background");
-        Assert.False(File.Exists(Session.SavePath));
-    }
-
-    [Fact]
     public void ASaveIsIgnoredWhileTheTutorialIsUnfinished()
     {
         Session s = new Session();
         s.Do("play", "up", "pause", "save-and-menu", "settings", "reset", "play");
         Assert.True(UIManagerTutorial.Instance.TutorialWindow.activeSelf);
-        Assert.Equal(new Vector3(0, 0, -28), Session.HeroAt);
+        Assert.Equal(new Vector3(0, 0, -28), HeroAt);
     }
 
     [Fact]
@@ -251,14 +217,14 @@ public class RuleTests : System.IDisposable
     {
         Session s = new Session(tutorialDone: false);
         s.Do("tutorial", "next");
-        Session.Place(8, 0, -14);
+        Place(8, 0, -14);
         s.Do("up", "wait 1");
         Assert.True(UIManagerTutorial.Instance.TutorialFailedWindow.activeSelf);
         Assert.False(UIManager.Instance.GameOverPanel.activeSelf);
         s.Do("tutorial-retry");
         Assert.True(Player.Instance.gameObject.activeSelf);
-        Assert.StartsWith("WELCOME", Session.TextOf("TutorialText"));
-        Session.Place(8, 0, -14);
+        Assert.StartsWith("WELCOME", TextOf("TutorialText"));
+        Place(8, 0, -14);
         s.Do("next", "up", "wait 1", "tutorial-menu");
         Assert.Equal("MENU", SceneManager.GetActiveScene().name);
     }

@@ -54,10 +54,7 @@ public sealed class Session
         folders.Clear();
     }
 
-    /// <summary>
-    /// Writes gamesave.save as the game writes it: the hero, counts and time, and the pool's 24
-    /// enemies, the given ones first and on the board (the first is the pool's strongest).
-    /// </summary>
+    /// <summary>Writes gamesave.save as the game does: the pool's 24 enemies, the given ones first (the strongest) and active.</summary>
     public void WriteSave(int level, float x, float z, int moves, int score, float seconds, params (int level, float x, float z)[] enemies)
     {
         Save save = new Save { playerLevelSaved = level, playerPositionX = x, playerPositionZ = z, numberOfMovesSaved = moves, scoreSaved = score,
@@ -96,6 +93,9 @@ public sealed class Session
     public static List<Enemy> Enemies => EngineHost.Objects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Enemy>()).Where(e => e != null).ToList();
 
     public static Vector3 HeroAt => Player.Instance.transform.position;
+
+    /// <summary>A board cell.</summary>
+    public static Vector3 At(float x, float z) => new Vector3(x, 0, z);
 
     /// <summary>Takes every enemy off the board, through the pool's own deactivation.</summary>
     public static void ClearBoard()

@@ -40,9 +40,7 @@ namespace UnityEngine
         internal static float time;
 
         /// <summary>Live objects of the scenes (prefabs and destroyed ones left out), in creation order.</summary>
-        public static IEnumerable<GameObject> Objects => Live.ToList();
-
-        internal static IEnumerable<GameObject> Live => world.Where(go => !go.destroyed && !go.prefab);
+        public static IEnumerable<GameObject> Objects => world.Where(go => !go.destroyed && !go.prefab);
 
         /// <summary>Forgets every object, scene, key press, saved key and log: a fresh player.</summary>
         public static void Reset()

@@ -19,7 +19,7 @@ namespace UnityEngine
 
     public enum KeyCode { UpArrow, DownArrow, RightArrow, LeftArrow }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -65,7 +65,7 @@ namespace UnityEngine
         /// <summary>True when an active sphere collider on a layer in the mask overlaps the sphere.</summary>
         public static bool CheckSphere(Vector3 position, float radius, int layerMask)
         {
-            return EngineHost.Live.Any(go => go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0
+            return EngineHost.Objects.Any(go => go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0
                 && go.components.OfType<SphereCollider>().Any(c => Vector3.Distance(c.transform.position, position) < radius + c.radius));
         }
     }
@@ -81,7 +81,7 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
 
-        public static Camera main => EngineHost.Live.Where(go => go.activeInHierarchy && go.tag == "MainCamera").Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null);
+        public static Camera main => EngineHost.Objects.Where(go => go.activeInHierarchy && go.tag == "MainCamera").Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
         /// <summary>World x goes to screen x and world z to screen y; the screen centre is the camera's.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
