@@ -89,7 +89,8 @@ public class JobTests : IDisposable
         Assert.False(Player.Instance.gameObject.activeSelf);
         Assert.False(twin.gameObject.activeSelf);
         Assert.Equal("THEY GOT YOU :(", TextOf("LabelText"));
-        s.Do("background");
+        File.WriteAllText(SavePath, "{}");
+        s.Do("quit");
         Assert.False(File.Exists(SavePath));
     }
 
