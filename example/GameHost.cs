@@ -51,8 +51,9 @@ public class GameHost
                 else Swipe(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
                 break;
             case "wait" when words.Length == 2:
-                if (float.IsNaN(Number(words[1]))) said = "wait takes a number of seconds\n";
-                else EngineHost.Frames((int)(Number(words[1]) * 60));
+                float seconds = Number(words[1]);
+                if (float.IsNaN(seconds)) said = "wait takes a number of seconds\n";
+                else EngineHost.Frames((int)(seconds * 60));
                 break;
             case "background":
                 EngineHost.ApplicationPause(true);
