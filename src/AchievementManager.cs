@@ -188,9 +188,7 @@ public class AchievementManager : MonoBehaviour
 
                 if (PlayerPrefs.HasKey(achievement))
                 {
-                    // Counts from 90 to 99 fall through to NOT_EARNED, so the first dragon trophy
-                    // is not reported in that range.
-                    if (PlayerPrefs.GetInt(achievement) > 0 && PlayerPrefs.GetInt(achievement) < 90)
+                    if (PlayerPrefs.GetInt(achievement) > 0 && PlayerPrefs.GetInt(achievement) < 100)
                     {
                         tempAchievementName = "1ST DRAGON DEFEATED";
                         return AchievementEarned("FirstDragonSlainDefeatedAchievement");
@@ -249,9 +247,7 @@ public class AchievementManager : MonoBehaviour
             case "TotalPlays": // 100 or 1000.
                 if (PlayerPrefs.HasKey(achievement))
                 {
-                    // Counts from 900 to 999 return NOT_EARNED even though the 100 games trophy
-                    // applies.
-                    if (PlayerPrefs.GetInt(achievement) > 99 && PlayerPrefs.GetInt(achievement) < 900)
+                    if (PlayerPrefs.GetInt(achievement) > 99 && PlayerPrefs.GetInt(achievement) < 1000)
                     {
                         tempAchievementName = "PLAY 100 GAMES";
                         return AchievementEarned("100GamesPlayed");

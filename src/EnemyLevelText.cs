@@ -21,8 +21,8 @@ public class EnemyLevelText : MonoBehaviour
         }
         else
         {
-            // Only this component is removed; the label object itself stays.
-            Destroy(this);
+            // The label object goes with its enemy.
+            Destroy(gameObject);
         }
 
     }

@@ -204,13 +204,13 @@ public class EnemyManager : MonoBehaviour
 
         if (firstspawners)
         {
-            // Random.Range(int, int) excludes its upper bound, so the last transform in the list
-            // is never picked here. The first spawns also skip indices 0 and 1.
+            // Random.Range(int, int) excludes its upper bound, so the first spawns take index 2
+            // or 3 and later ones any index.
             randomCount = Random.Range(2, tempSpawnList.Count - 1);
         }
         else
         {
-            randomCount = Random.Range(0, tempSpawnList.Count - 1);
+            randomCount = Random.Range(0, tempSpawnList.Count);
         }
         
         locationToSpawn = tempSpawnList[randomCount].transform.position;
@@ -218,18 +218,22 @@ public class EnemyManager : MonoBehaviour
 
         if (firstspawners)
         {
-            // The removal happens after the pick. If the loop below has to re-pick, index 1 is
-            // already gone from the candidates.
+            // The removal happens after the pick, which moves down one place. If the loop below
+            // has to re-pick, index 1 is already gone from the candidates.
             tempSpawnList.Remove(tempSpawnList[1]);
+            randomCount--;
         }
 
         // Unwalkable picks are dropped and a new one is drawn until a free node turns up. If every
-        // candidate is blocked, the list shrinks until indexing throws, since Range(0, 0) gives 0
-        // on an empty list.
+        // candidate is blocked, no enemy enters this turn.
         while (!nodeToCheck.walkable)
         {
             tempSpawnList.Remove(tempSpawnList[randomCount]);
-            randomCount = Random.Range(0, tempSpawnList.Count - 1);
+            if (tempSpawnList.Count == 0)
+            {
+                return;
+            }
+            randomCount = Random.Range(0, tempSpawnList.Count);
             locationToSpawn = tempSpawnList[randomCount].transform.position;
             nodeToCheck = Grid.Instance.NodeFromWorldPoint(locationToSpawn);
         }
@@ -281,8 +285,9 @@ public class EnemyManager : MonoBehaviour
 
     /// <summary>
     /// Each active enemy sharing a row or column with the player, within 12 on x or 16 on z, lowers
-    /// the player's level by its own level and lunges 1.5 units toward the player. The z reach is
-    /// one row plus margin, and the x reach one column plus margin.
+    /// the player's level by its own level and lunges 1.5 units toward the player, until one has
+    /// felled the player. The z reach is one row plus margin, and the x reach one column plus
+    /// margin.
     /// </summary>
     public void AttackPlayer(Vector3 playerPosition)
     {
@@ -292,7 +297,7 @@ public class EnemyManager : MonoBehaviour
         {
             GameObject currentEnemy = ObjectPooler.SharedInstance.pooledObjects[i];
 
-            if (currentEnemy.gameObject.activeInHierarchy)
+            if (currentEnemy.gameObject.activeInHierarchy && !Player.Instance.gameOver)
             {
                 // The ±2 band on the cross axis treats near-equal floats as the same lane.
                 if (currentEnemy.transform.position.x < playerPosition.x + 12f && currentEnemy.transform.position.x > playerPosition.x && currentEnemy.transform.position.z + 2 > playerPosition.z && currentEnemy.transform.position.z - 2 < playerPosition.z)

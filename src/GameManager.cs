@@ -397,14 +397,11 @@ public class GameManager : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        // A match in progress is saved on quit unless a save file already exists. The file is
-        // kept, never overwritten.
+        // A match in progress is saved on quit, over any earlier save, so the file holds the
+        // latest state.
         if (SceneManager.GetActiveScene().name == "GAME" && Player.Instance.gameOver == false && Instance.playerLevel > 0)
         {
-            if (!File.Exists(Application.persistentDataPath + "/gamesave.save"))
-            {
-                SaveGame();
-            }
+            SaveGame();
         }
         else if (SceneManager.GetActiveScene().name != "MENU")
         {
@@ -418,10 +415,7 @@ public class GameManager : MonoBehaviour
         // calling quit.
         if (SceneManager.GetActiveScene().name == "GAME" && Player.Instance.gameOver == false && Instance.playerLevel > 0)
         {
-            if (!File.Exists(Application.persistentDataPath + "/gamesave.save"))
-            {
-                SaveGame();
-            }
+            SaveGame();
         }
         else if (SceneManager.GetActiveScene().name != "MENU")
         {

@@ -97,7 +97,7 @@ public class InterstitialGoogleAd : MonoBehaviour
 
     public void HandleInterstitialLeftApplication(object sender, System.EventArgs args)
     {
-        interstitial.Destroy();
+        // The ad stays open while the user is away; it is destroyed when it closes.
     }
 
 

@@ -170,9 +170,10 @@ public class Player : MonoBehaviour {
                     // A swipe counts only if its main axis beats the other and passes 120 pixels.
                     // Shorter or diagonal-even drags do nothing, and the preview lean stays until
                     // the next move.
+                    // The edge and house checks read the cell the hero stands on, not the lean.
                     if (différenceX > différenceY && différenceX > 120) {
-                        if (firstTouch.x > lastTouch.x && transform.position.x > -19f) {
-                             if (transform.position.x > 11f || transform.position.x < 8f || transform.position.z > 1f || transform.position.z < -1) {
+                        if (firstTouch.x > lastTouch.x && tempVec.x > -19f) {
+                             if (tempVec.x > 11f || tempVec.x < 8f || tempVec.z > 1f || tempVec.z < -1) {
                                 canMove = false;
                                 targetPosition = Grid.Instance.MoveToNode(tempVec, "left");
                                 direction = "left";
@@ -183,8 +184,8 @@ public class Player : MonoBehaviour {
                                     audioSource.PlayOneShot(playerMoveSound);
                                 }
                         }
-                        else if (firstTouch.x < lastTouch.x && transform.position.x < 19f) {
-                            if (transform.position.x < -11f || transform.position.x > -8f || transform.position.z > 1f || transform.position.z < -1) {
+                        else if (firstTouch.x < lastTouch.x && tempVec.x < 19f) {
+                            if (tempVec.x < -11f || tempVec.x > -8f || tempVec.z > 1f || tempVec.z < -1) {
                                 canMove = false;
                                 targetPosition = Grid.Instance.MoveToNode(tempVec, "right");
                                 direction = "right";
@@ -197,8 +198,8 @@ public class Player : MonoBehaviour {
                         }
                     }
                     else if (différenceY > différenceX && différenceY > 120) {
-                        if (firstTouch.y < lastTouch.y && transform.position.z < 27f) {
-                            if (transform.position.z < -15f || transform.position.z > -12f || transform.position.x > 1f || transform.position.x < -1) {
+                        if (firstTouch.y < lastTouch.y && tempVec.z < 27f) {
+                            if (tempVec.z < -15f || tempVec.z > -12f || tempVec.x > 1f || tempVec.x < -1) {
                                 canMove = false;
                                 targetPosition = Grid.Instance.MoveToNode(tempVec, "up");
                                 direction = "up";
@@ -209,8 +210,8 @@ public class Player : MonoBehaviour {
                                     audioSource.PlayOneShot(playerMoveSound);
                             }
                         }
-                        else if (firstTouch.y > lastTouch.y && transform.position.z > -27f) {
-                            if (transform.position.z > 15f || transform.position.z < 12f || transform.position.x > 1f || transform.position.x < -1) {
+                        else if (firstTouch.y > lastTouch.y && tempVec.z > -27f) {
+                            if (tempVec.z > 15f || tempVec.z < 12f || tempVec.x > 1f || tempVec.x < -1) {
                                 canMove = false;
                                 targetPosition = Grid.Instance.MoveToNode(tempVec, "down");
                                 direction = "down";
@@ -286,7 +287,7 @@ public class Player : MonoBehaviour {
                 
                 AchievementManager.Instance.SaveMonstersDefeated(other.gameObject.GetComponent<Enemy>().enemyLevel);
                 // The cell is freed before the enemy is deactivated, so the grid sees it as empty.
-                Grid.Instance.NodeFromWorldPoint(transform.position).walkable = true;
+                Grid.Instance.NodeFromWorldPoint(other.transform.position).walkable = true;
                 other.gameObject.SetActive(false);
 
                 // Only the current highest-level enemy adds to the score and asks EnemyManager for

@@ -181,7 +181,8 @@ public class UIManager : MonoBehaviour {
 
     public void CloseMenu() {
         MenuPanel.SetActive(false);
-        timerOn = true;
+        // The timer runs again only once the first move has started it.
+        timerOn = GameManager.Instance.numberOfMoves > 0;
         Player.Instance.canMove = true;
     }
 

@@ -46,7 +46,7 @@ public class UIManagerTutorial : MonoBehaviour
 			tutorialStep = 3;
 			OpenTutorialWindow();
 		}
-		 if (GameManager.Instance.tutorialCompleted == false) {
+		else if (GameManager.Instance.tutorialCompleted == false) {
 			OpenTutorialLowerWindow();
 		}
 		if (steppingThru == 5) {

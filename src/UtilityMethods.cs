@@ -5,12 +5,13 @@ public static class UtilityMethods
     public static Quaternion SmoothlyLook(Transform fromTransform, Vector3 toVector3)
     {
         // LookRotation needs a nonzero direction, so equal positions keep the current rotation.
+        // The rotation is the world one, as the target direction is.
         if (fromTransform.position == toVector3)
         {
-            return fromTransform.localRotation;
+            return fromTransform.rotation;
         }
 
-        var newRotation = fromTransform.localRotation;
+        var newRotation = fromTransform.rotation;
         var target = Quaternion.LookRotation(toVector3 - fromTransform.position);
         // Closes about 10 × deltaTime of the gap each frame: at 60 fps, roughly a sixth.
         newRotation = Quaternion.Slerp(newRotation, target, Time.deltaTime * 10);

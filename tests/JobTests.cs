@@ -57,6 +57,29 @@ public class JobTests : IDisposable
         s.Do("swipe 540 500 540 621");
         Assert.Equal(At(0, -14), HeroAt);
         Assert.Equal("MOVES: 1", TextOf("MoveText"));
+
+        // A drag one way and a flick the other start no move into the house or off the board.
+        Flick(new Vector2(540, 440), new Vector2(540, 750));
+        Assert.Equal("MOVES: 1", TextOf("MoveText"));
+        s.Do("down");
+        Flick(new Vector2(540, 560), new Vector2(540, 300));
+        ClearBoard();
+        s.Do("right");
+        Flick(new Vector2(480, 500), new Vector2(740, 500));
+        Assert.Equal("MOVES: 3", TextOf("MoveText"));
+
+        void Flick(Vector2 lean, Vector2 end)
+        {
+            EngineHost.SetTouch(new Vector2(540, 500), TouchPhase.Began);
+            EngineHost.Frame();
+            for (int frame = 0; frame < 30; frame++)
+            {
+                EngineHost.SetTouch(lean, TouchPhase.Moved);
+                EngineHost.Frame();
+            }
+            EngineHost.SetTouch(end, TouchPhase.Ended);
+            s.Do("wait 1");
+        }
     }
 
     [Fact]
@@ -108,6 +131,13 @@ public class JobTests : IDisposable
         Assert.Contains("effect LevelDownEffect(Clone)", s.Screen);
         Enemy entered = Enemies.Single(e => e != walker && e != striker);
         Assert.Equal(-20f, entered.transform.position.x);
+
+        var crowd = new[] { -20, -10, 10, 20 }.SelectMany(x => new[] { -28, -14, 0, 14, 28 }.Select(z => (2, (float)x, (float)z)));
+        s.Do("pause", "save-and-menu");
+        s.WriteSave(1000, 0, 14, 10, 5, 30, crowd.Append((2, 0, -28)).Append((2, 0, -14)).ToArray());
+        s.Do("play", "up", "left");
+        Assert.Equal(22, Enemies.Count);
+        Assert.Equal(At(-10, 28), HeroAt);
     }
 
     [Fact]
@@ -210,8 +240,10 @@ public class JobTests : IDisposable
         Assert.True(File.Exists(SavePath));
         s.Do("pause", "retry");
         Assert.False(File.Exists(SavePath));
-        s.Do("quit");
-        Assert.True(File.Exists(SavePath));
+        s.Do("up", "background", "left", "quit");
+        s = new Session(data: s.Data);
+        s.Do("play");
+        Assert.Equal("MOVES: 2", TextOf("MoveText"));
     }
 
     [Fact]
@@ -463,5 +495,11 @@ public class JobTests : IDisposable
         Assert.InRange(Angle(turned, target), before * 0.7f, before * 0.95f);
         looker.localRotation = turned;
         Assert.Equal(turned, UtilityMethods.SmoothlyLook(looker, looker.position));
+
+        Transform turnedParent = new GameObject("Parent").transform;
+        turnedParent.Rotate(new Vector3(0, 90, 0));
+        looker.SetParent(turnedParent, false);
+        looker.localRotation = Quaternion.identity;
+        Assert.True(Angle(UtilityMethods.SmoothlyLook(looker, At(10, 0)), target) < 1f);
     }
 }

@@ -158,6 +158,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent => parentTransform;
+        public Quaternion rotation => parentTransform == null ? localRotation : parentTransform.rotation * localRotation;
         public IEnumerator GetEnumerator() => children.GetEnumerator();
 
         public Vector3 position
