@@ -103,50 +103,50 @@ public class Grid : MonoBehaviour
         switch (direction)
         {
             case "left":
-                float moveDist = 10f;
+                float moveDistLeft = 10f;
                 // The loop bound keeps the slide inside x of about -20; beyond that
                 // NodeFromWorldPoint would clamp and keep returning the edge cell.
                 for (float dist = startPosition.x; dist > -19f; dist -= 10)
                 {
-                    Node leftNode = NodeFromWorldPoint(new Vector3(startPosition.x - moveDist, startPosition.y, startPosition.z));
+                    Node leftNode = NodeFromWorldPoint(new Vector3(startPosition.x - moveDistLeft, startPosition.y, startPosition.z));
                     if (leftNode.walkable == false && leftNode.wall == false)
                     {
-                        endPos = new Vector3(startPosition.x - moveDist, startPosition.y, startPosition.z);
+                        endPos = new Vector3(startPosition.x - moveDistLeft, startPosition.y, startPosition.z);
                         break;
                     }
                     else if(leftNode.wall==true && leftNode.walkable == false)
                     {
                         // Adding 10 back leaves the piece on the last cell before the wall.
-                        endPos = new Vector3(startPosition.x - moveDist+10, startPosition.y, startPosition.z);
+                        endPos = new Vector3(startPosition.x - moveDistLeft+10, startPosition.y, startPosition.z);
                         break;
                     }
                     else
                     {
-                        endPos = new Vector3(startPosition.x - moveDist, startPosition.y, startPosition.z);
+                        endPos = new Vector3(startPosition.x - moveDistLeft, startPosition.y, startPosition.z);
                     }
-                    moveDist += 10f;
+                    moveDistLeft += 10f;
                 }
                 break;
             case "right":
-                float moveDist2 = 10f;
+                float moveDistRight = 10f;
                 for (float dist = startPosition.x; dist < 19f; dist += 10)
                 {
-                    Node rightNode = NodeFromWorldPoint(new Vector3(startPosition.x + moveDist2, startPosition.y, startPosition.z));
+                    Node rightNode = NodeFromWorldPoint(new Vector3(startPosition.x + moveDistRight, startPosition.y, startPosition.z));
                     if (rightNode.walkable == false && rightNode.wall == false)
                     {
-                        endPos = new Vector3(startPosition.x + moveDist2, startPosition.y, startPosition.z);
+                        endPos = new Vector3(startPosition.x + moveDistRight, startPosition.y, startPosition.z);
                         break;
                     }
                     else if (rightNode.wall == true && rightNode.walkable == false)
                     {
-                        endPos = new Vector3(startPosition.x + moveDist2-10, startPosition.y, startPosition.z);
+                        endPos = new Vector3(startPosition.x + moveDistRight-10, startPosition.y, startPosition.z);
                         break;
                     }
                     else
                     {
-                        endPos = new Vector3(startPosition.x + moveDist2, startPosition.y, startPosition.z);
+                        endPos = new Vector3(startPosition.x + moveDistRight, startPosition.y, startPosition.z);
                     }
-                    moveDist2 += 10f;
+                    moveDistRight += 10f;
                 }
                 break;
             case "up":
@@ -177,13 +177,13 @@ public class Grid : MonoBehaviour
                 float moveDistDown = 14f;
                 for (float dist = startPosition.z; dist > -27f; dist -= 14f)
                 {
-                    Node rightNode = NodeFromWorldPoint(new Vector3(startPosition.x, startPosition.y, startPosition.z - moveDistDown));
-                    if (rightNode.walkable == false && rightNode.wall == false)
+                    Node downNode = NodeFromWorldPoint(new Vector3(startPosition.x, startPosition.y, startPosition.z - moveDistDown));
+                    if (downNode.walkable == false && downNode.wall == false)
                     {
                         endPos = new Vector3(startPosition.x, startPosition.y, startPosition.z - moveDistDown);
                         break;
                     }
-                    else if (rightNode.wall == true && rightNode.walkable == false)
+                    else if (downNode.wall == true && downNode.walkable == false)
                     {
                         endPos = new Vector3(startPosition.x, startPosition.y, startPosition.z - moveDistDown+14);
                         break;
@@ -212,21 +212,21 @@ public class Grid : MonoBehaviour
         switch (direction)
         {
             case "left":
-                float moveDist = 10f;
-                Node leftNode = NodeFromWorldPoint(new Vector3(startPosition.x - moveDist, startPosition.y, startPosition.z));
+                float moveDistLeft = 10f;
+                Node leftNode = NodeFromWorldPoint(new Vector3(startPosition.x - moveDistLeft, startPosition.y, startPosition.z));
                 // The edge test is needed because a clamped lookup past the border would report
                 // the edge cell, which may be walkable.
                 if (leftNode.walkable == true && startPosition.x > -19)
                 {
-                    endPos = new Vector3(startPosition.x - moveDist, startPosition.y, startPosition.z);
+                    endPos = new Vector3(startPosition.x - moveDistLeft, startPosition.y, startPosition.z);
                 }
                 break;
             case "right":
-                float moveDist2 = 10f;
-                Node rightNode = NodeFromWorldPoint(new Vector3(startPosition.x + moveDist2, startPosition.y, startPosition.z));
+                float moveDistRight = 10f;
+                Node rightNode = NodeFromWorldPoint(new Vector3(startPosition.x + moveDistRight, startPosition.y, startPosition.z));
                 if (rightNode.walkable == true && startPosition.x < 19)
                 {
-                    endPos = new Vector3(startPosition.x + moveDist2, startPosition.y, startPosition.z);
+                    endPos = new Vector3(startPosition.x + moveDistRight, startPosition.y, startPosition.z);
                 }
                 break;
             case "up":
