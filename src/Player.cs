@@ -130,10 +130,10 @@ public class Player : MonoBehaviour {
                     lastTouch = touch.position;
                     // Screen distances are rounded to whole pixels. For example, a start at 300.4
                     // and an end at 180.6 gives |300 - 181| = 119.
-                    int différenceX = Mathf.Abs(Mathf.RoundToInt(firstTouch.x) - Mathf.RoundToInt(lastTouch.x));
-                    int différenceY = Mathf.Abs(Mathf.RoundToInt(firstTouch.y) - Mathf.RoundToInt(lastTouch.y));
+                    int differenceX = Mathf.Abs(Mathf.RoundToInt(firstTouch.x) - Mathf.RoundToInt(lastTouch.x));
+                    int differenceY = Mathf.Abs(Mathf.RoundToInt(firstTouch.y) - Mathf.RoundToInt(lastTouch.y));
 
-                    if (différenceX > différenceY) {
+                    if (differenceX > differenceY) {
                         if (firstTouch.x > lastTouch.x && transform.position.x > -19f) {
                             if (transform.position.x > tempVec.x - 1f)   
                                 transform.position = Vector3.Lerp(transform.position, new Vector3(transform.position.x - 1f, transform.position.y,tempVec.z), Time.deltaTime * 4);
@@ -164,14 +164,14 @@ public class Player : MonoBehaviour {
                 else if (touch.phase == TouchPhase.Ended) {
                     lastTouch = touch.position;
 
-                    int différenceX = Mathf.Abs(Mathf.RoundToInt(firstTouch.x) - Mathf.RoundToInt(lastTouch.x));
-                    int différenceY = Mathf.Abs(Mathf.RoundToInt(firstTouch.y) - Mathf.RoundToInt(lastTouch.y));
+                    int differenceX = Mathf.Abs(Mathf.RoundToInt(firstTouch.x) - Mathf.RoundToInt(lastTouch.x));
+                    int differenceY = Mathf.Abs(Mathf.RoundToInt(firstTouch.y) - Mathf.RoundToInt(lastTouch.y));
 
                     // A swipe counts only if its main axis beats the other and passes 120 pixels.
                     // Shorter or diagonal-even drags do nothing, and the preview lean stays until
                     // the next move.
                     // The edge and house checks read the cell the hero stands on, not the lean.
-                    if (différenceX > différenceY && différenceX > 120) {
+                    if (differenceX > differenceY && differenceX > 120) {
                         if (firstTouch.x > lastTouch.x && tempVec.x > -19f) {
                              if (tempVec.x > 11f || tempVec.x < 8f || tempVec.z > 1f || tempVec.z < -1) {
                                 canMove = false;
@@ -197,7 +197,7 @@ public class Player : MonoBehaviour {
                             }
                         }
                     }
-                    else if (différenceY > différenceX && différenceY > 120) {
+                    else if (differenceY > differenceX && differenceY > 120) {
                         if (firstTouch.y < lastTouch.y && tempVec.z < 27f) {
                             if (tempVec.z < -15f || tempVec.z > -12f || tempVec.x > 1f || tempVec.x < -1) {
                                 canMove = false;
@@ -399,7 +399,7 @@ public class Player : MonoBehaviour {
     /// The label grows by 12 font points, then shrinks by 12, ending at its starting size. Running
     /// it twice at once still comes back to the same size.
     /// </summary>
-    IEnumerator GrowShinkPlayerLevelText() {
+    IEnumerator GrowShrinkPlayerLevelText() {
         for(int i = 0; i < 12; i++) {
             playerLevelText.GetComponentInChildren<UnityEngine.UI.Text>().fontSize += 1;
             yield return new WaitForSeconds(.004f);
@@ -422,7 +422,7 @@ public class Player : MonoBehaviour {
                 Destroy(Instantiate(levelDownEffect.gameObject, this.gameObject.transform.position, Quaternion.identity), levelDownEffect.main.startLifetimeMultiplier);
                 break;
         }
-        StartCoroutine(GrowShinkPlayerLevelText());
+        StartCoroutine(GrowShrinkPlayerLevelText());
     }
 
 }
