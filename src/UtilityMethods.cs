@@ -11,20 +11,17 @@ public static class UtilityMethods
             return fromTransform.rotation;
         }
 
-        var newRotation = fromTransform.rotation;
         var target = Quaternion.LookRotation(toVector3 - fromTransform.position);
         // Closes about 10 × deltaTime of the gap each frame: at 60 fps, roughly a sixth.
-        newRotation = Quaternion.Slerp(newRotation, target, Time.deltaTime * 10);
-
-        return newRotation;
+        return Quaternion.Slerp(fromTransform.rotation, target, Time.deltaTime * 10);
     }
 
     // This can be used to make 3D UI elements
     public static void MoveUiElementToWorldPosition(RectTransform rectTransform, Vector3 worldPosition)
     {
-        // Create position Screen_Point in the proper x and y coordinates
-        Vector2 Screen_Point = Camera.main.WorldToScreenPoint(worldPosition);
+        // Create position screenPoint in the proper x and y coordinates
+        Vector2 screenPoint = Camera.main.WorldToScreenPoint(worldPosition);
 
-        rectTransform.position = Screen_Point;
+        rectTransform.position = screenPoint;
     }
 }
