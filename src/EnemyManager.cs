@@ -336,7 +336,7 @@ public class EnemyManager : MonoBehaviour
             // position. The explosion object is destroyed after its start lifetime.
             player.gameObject.SetActive(false);
             Player.Instance.playerLevelText.SetActive(false);
-            GameObject currentExplosion = (GameObject)Instantiate(gameOverDeathEffect.gameObject, player.gameObject.transform.position, Quaternion.identity);
+            GameObject currentExplosion = Instantiate(gameOverDeathEffect.gameObject, player.gameObject.transform.position, Quaternion.identity);
 
             Destroy(currentExplosion, gameOverDeathEffect.main.startLifetimeMultiplier);
 

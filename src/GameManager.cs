@@ -264,9 +264,9 @@ public class GameManager : MonoBehaviour
             {
 
                 currentEnemy.gameObject.SetActive(false);
-                GameObject tempEnemy = (GameObject)Instantiate(gameOverDeathEffect.gameObject, currentEnemy.transform.position, Quaternion.identity);
+                GameObject currentExplosion = Instantiate(gameOverDeathEffect.gameObject, currentEnemy.transform.position, Quaternion.identity);
 
-                Destroy(tempEnemy, gameOverDeathEffect.main.startLifetimeMultiplier);
+                Destroy(currentExplosion, gameOverDeathEffect.main.startLifetimeMultiplier);
 
                 yield return new WaitForSeconds(.1f);
             }
