@@ -296,11 +296,11 @@ public class PlayerSettings : MonoBehaviour {
 		}
 	}
 
-	public void SetCanSFXPlay(bool canMusicPlay) {
-		if (canMusicPlay == true)
+	public void SetCanSFXPlay(bool canSFXPlay) {
+		if (canSFXPlay == true)
 			PlayerPrefs.SetString("CanSFXPlay", "true");
 
-		if (canMusicPlay == false)
+		if (canSFXPlay == false)
 			PlayerPrefs.SetString("CanSFXPlay", "false");
 
 		PlayerPrefs.Save();
