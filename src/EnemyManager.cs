@@ -200,20 +200,20 @@ public class EnemyManager : MonoBehaviour
                 break;
         }
 
-        int randomCount = 0;
+        int randomIndex = 0;
 
         if (firstspawners)
         {
             // Random.Range(int, int) excludes its upper bound, so the first spawns take index 2
             // or 3 and later ones any index.
-            randomCount = Random.Range(2, tempSpawnList.Count - 1);
+            randomIndex = Random.Range(2, tempSpawnList.Count - 1);
         }
         else
         {
-            randomCount = Random.Range(0, tempSpawnList.Count);
+            randomIndex = Random.Range(0, tempSpawnList.Count);
         }
         
-        locationToSpawn = tempSpawnList[randomCount].transform.position;
+        locationToSpawn = tempSpawnList[randomIndex].transform.position;
         nodeToCheck = Grid.Instance.NodeFromWorldPoint(locationToSpawn);
 
         if (firstspawners)
@@ -221,20 +221,20 @@ public class EnemyManager : MonoBehaviour
             // The removal happens after the pick, which moves down one place. If the loop below
             // has to re-pick, index 1 is already gone from the candidates.
             tempSpawnList.Remove(tempSpawnList[1]);
-            randomCount--;
+            randomIndex--;
         }
 
         // Unwalkable picks are dropped and a new one is drawn until a free node turns up. If every
         // candidate is blocked, no enemy enters this turn.
         while (!nodeToCheck.walkable)
         {
-            tempSpawnList.Remove(tempSpawnList[randomCount]);
+            tempSpawnList.Remove(tempSpawnList[randomIndex]);
             if (tempSpawnList.Count == 0)
             {
                 return;
             }
-            randomCount = Random.Range(0, tempSpawnList.Count);
-            locationToSpawn = tempSpawnList[randomCount].transform.position;
+            randomIndex = Random.Range(0, tempSpawnList.Count);
+            locationToSpawn = tempSpawnList[randomIndex].transform.position;
             nodeToCheck = Grid.Instance.NodeFromWorldPoint(locationToSpawn);
         }
                 
